@@ -1,0 +1,128 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using TheDefender2.Scenes;
+using TheDefender2.Tiles.Bullets;
+using TheDefender2.Tiles.EnemyObjects;
+
+namespace TheDefender2.Tiles
+{
+    public class Butterfly : BrightnessObject
+    {
+        int stage = 0;
+
+        public int Stage { get => stage; private set => stage = value; }
+
+        public Butterfly(BattleScene scene, Vector2 position)
+            : base(scene, position)
+        {
+            this.Sprite = this.SpriteLibrary.Get("Butterfly");
+
+            this.Scale *= 0.5f + (float)this.GameEngine.Random.NextDouble() * 0.25f;
+            this.FrameSpeed = 0.25f;
+
+            this.Direction = HelpFunctions.Angle(this.Position, new Vector2( this.GameEngine.Random.Next(2) * this.Scene.Width, Math.Min(this.Position.Y - 200 + this.GameEngine.Random.Next(400), BattleScene.GROUND_LEVEL - 90)));
+            this.Speed = 1f + (float)this.GameEngine.Random.NextDouble();
+            this.Angle = this.Direction - MathHelper.PiOver2;
+
+            if (this.Direction > MathHelper.Pi)
+                this.SpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (this.Stage == 1)
+            {
+                this.Blending = Color.Gray;
+                this.Direction = MathHelper.Pi - (1 - (int)Math.Floor(this.Direction / MathHelper.Pi) * 2) * 0.35f;
+                this.Speed = 10;
+                this.Angle = this.Direction - MathHelper.PiOver2;
+                this.FrameSpeed = 0;
+
+                this.Stage = 2;
+            }
+
+            if (this.Position.X < 0 || this.Position.X > this.Scene.Width || this.Position.Y > this.Scene.Height)
+                this.Destroy();
+
+            base.Update(gameTime);
+        }
+
+        /// <summary>
+        /// Will be called by a Arrow.
+        /// </summary>
+        /// <param name="other">The Arrow.</param>
+        public void Collide(Bullet other)
+        {
+            if (this.Stage == 0 && other.Attack)
+            {
+                this.AudioPlayer.PlaySound("ButterflyHit", this);
+                this.Stage = 1;
+                IncreaseButterfliesSlain(this.BattleScene, other.Player);
+            }
+        }
+
+        public static void IncreaseButterfliesSlain(BattleScene scene, Player player)
+        {
+            scene.GameEngine.GetPlayerInfo(player.Index).ButterfliesKilled += 1;
+            switch (scene.GameEngine.GetPlayerInfo(player.Index).ButterfliesKilled)
+            {
+                case 10:
+                    ButterflyLord a1 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a1.DangerFactor = 1;
+                    a1.Name = "Butterfly protector";
+                    break;
+                case 15:
+                    ButterflyLord a2 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a2.DangerFactor = 1.5f;
+                    a2.Name = "Butterfly elite";
+                    break;
+                case 20:
+                    ButterflyLord a3 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a3.DangerFactor = 2f;
+                    a3.Name = "Butterfly royal";
+                    break;
+                case 25:
+                    ButterflyLord a4 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a4.DangerFactor = 3f;
+                    a4.Name = "Butterfly queen";
+                    break;
+                case 30:
+                    ButterflyLord a5 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a5.DangerFactor = 4f;
+                    a5.Name = "Butterfly last defender";
+                    break;
+                case 50:
+                    ButterflyLord a11 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a11.DangerFactor = 6f;
+                    a11.Name = "Butterfly GOD";
+                    break;
+                case 100:
+                    ButterflyLord a6 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a6.DangerFactor = 10;
+                    a6.Name = "Butterfly WTF";
+                    break;
+                case 1337:
+                    ButterflyLord a7 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    a7.DangerFactor = 30;
+                    a7.Name = "1337";
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Will be called by an enemy.
+        /// </summary>
+        /// <param name="other">The enemy.</param>
+        public void Collide(Enemy other)
+        {
+            if (this.GameEngine.Difficulty > GameDifficulty.Easy)
+            {
+                new EvilButterfly(this.BattleScene, this.Position);
+                this.Destroy();
+            }
+            else
+                this.Stage = 1;
+        }
+    }
+}

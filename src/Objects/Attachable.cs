@@ -1,0 +1,44 @@
+using Microsoft.Xna.Framework;
+using TheDefender2.Scenes;
+
+namespace TheDefender2.Tiles
+{
+    public class Attachable : BrightnessObject
+    {
+        #region properties
+        public Tile AttachedTo
+        {
+            get => this.attachedTo;
+            set
+            {
+                this.attachedTo = value;
+                if (this.AttachedTo != null)
+                {
+                    this.attachedStartAngle = this.AttachedTo.Angle;
+                    this.attachedAngle = HelpFunctions.Angle(this.Position, this.AttachedTo.Position) - MathHelper.Pi;
+                    this.attachedDistance = Vector2.Distance(this.Position, this.AttachedTo.Position);
+                    this.AttachedTo.AngleChanged += (sender) => { this.ReAttach(); };
+                    this.AttachedTo.PositionChanged += (sender) => { this.ReAttach(); };
+                }
+            }
+        }
+
+        private float attachedStartAngle;
+        private float attachedAngle;
+        private float attachedDistance;
+        #endregion
+        private Tile attachedTo;
+
+        #region construction
+        public Attachable(BattleScene scene, Vector2 position)
+            : base(scene, position)
+        {
+        }
+
+        private void ReAttach()
+        {
+            this.Position = HelpFunctions.GetPosition(this.AttachedTo.Position, this.AttachedTo.Angle - this.attachedStartAngle + this.attachedAngle, this.attachedDistance);
+        }
+        #endregion
+    }
+}
