@@ -116,7 +116,7 @@ namespace TheDefender2.Tiles
         /// <param name="other">The enemy.</param>
         public void Collide(Enemy other)
         {
-            if (this.GameEngine.Difficulty > GameDifficulty.Easy)
+            if (this.GameEngine.Difficulty > Difficulties.Normal)
             {
                 new EvilButterfly(this.BattleScene, this.Position);
                 this.Destroy();

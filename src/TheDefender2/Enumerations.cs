@@ -123,6 +123,22 @@ namespace TheDefender2
         NoDrops
     }
 
+    public enum AchievementList
+    {
+        StartGame,
+        FinishTrialMode,
+        KillTenButterflies,
+        KillWithoutTakingDamageOnce,
+        TankAThousandDamage,
+        UseThreeAndAHalfThousandManaPoints,
+        StrikeTheMoon,
+        Parry50Projectiles,
+        Kill1000Enemies,
+        WinNormal,
+        WinHard,
+        WinImpossible
+    }
+
     public struct EnemyData
     {
         public Type Type;

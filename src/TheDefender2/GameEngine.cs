@@ -1211,7 +1211,7 @@ namespace TheDefender2
                         break;
                     case Abilities.Heal:
                         data.Name = "Healing light";
-                        data.Text = "Makes you glow with an aura that will heal anyone nearby for "+LightAbility.HealAmount+" health per second for "+LightAbility.HealTime+" seconds.";
+                        data.Text = "Makes you glow with an aura that will heal anyone nearby for "+Tiles.HealingLight.HEAL_PER_SECOND+" health per second for "+Tiles.HealingLight.HEALING_SECONDS+" seconds.";
                         data.ManaCost = 65;
                         data.StrengthRequirement = 16;
                         data.AgilityRequirement = 10;

@@ -66,7 +66,7 @@ namespace TheDefender2.Tiles
                             head.AttackPossible = true;
                             head.UnitDamageFactor = 0.25f;
                             head.Invulnerable = false;
-                            if (GameEngine.Difficulty == Difficulties.Easy)
+                            if (GameEngine.Difficulty == Difficulties.Normal)
                             {
                                 head.Life = 1f;
                                 head.LifeMax = 1f;

@@ -17,6 +17,8 @@ namespace TheDefender2
     /// </summary>
     public class Tile : GamePart
     {
+        public const float HALF_PI = MathHelper.PiOver2;
+
         #region Properties
 
         private Sprite sprite;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using TheDefender2.GameData;
-using TheDefender2.Graphics;
 using TheDefender2.Scenes;
 using TheDefender2.Tiles.Bullets;
 using TheDefender2.Tiles.EnemyObjects;

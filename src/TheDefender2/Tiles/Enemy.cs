@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using TheDefender2.Graphics;
 using TheDefender2.GameData;
 using TheDefender2.Scenes;
 using TheDefender2.Tiles.EnemyObjects;

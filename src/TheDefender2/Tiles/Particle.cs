@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using TheDefender2.Scenes;
-using TheDefender2.Engine;
 
 namespace TheDefender2.Tiles
 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheDefender2.Scenes;
-using TheDefender2.Engine;
 
 namespace TheDefender2.Tiles
 {

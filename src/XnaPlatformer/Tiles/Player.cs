@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System;
 using System.Linq;
-using TheDefender2.LightningModels;
 using TheDefender2.Scenes;
 using TheDefender2.Tiles.Bullets;
 using TheDefender2.Tiles.EnemyObjects;
@@ -637,7 +636,7 @@ namespace TheDefender2.Tiles
 
         public void SetQuickButton(QuickButtons quickButton, Abilities ability)
         {
-            if (quickButton != Scenes.QuickButtons.None)
+            if (quickButton != QuickButtons.None)
             {
                 quickButtons[(int)quickButton] = ability;
             }
@@ -1703,7 +1702,7 @@ namespace TheDefender2.Tiles
 
         public Abilities CheckNextAbility(Abilities at)
         {
-            for (int t = (int)at + 1; t < (int)Abilities.Count; t++)
+            for (int t = (int)at + 1; t < GameEngine.ABILITIES_COUNT; t++)
             {
                 if (MeetRequirements((Abilities)t))
                 {
@@ -1732,7 +1731,7 @@ namespace TheDefender2.Tiles
                 }
             }
 
-            for (int t = (int)Abilities.Count - 1; t > (int)at - 1; t--)
+            for (int t = GameEngine.ABILITIES_COUNT - 1; t > (int)at - 1; t--)
             {
                 if (MeetRequirements((Abilities)t))
                 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TheDefender2.Tiles;
-using XNAUtility;
 
 namespace TheDefender2.Scenes
 {

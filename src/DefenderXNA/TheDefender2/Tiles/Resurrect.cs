@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TheDefender2.Scenes;
-using XNAUtility;
 
 namespace TheDefender2.Tiles
 {

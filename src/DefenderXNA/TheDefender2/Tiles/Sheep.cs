@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using TheDefender2.Scenes;
-using XNAUtility;
 
 namespace TheDefender2.Tiles
 {

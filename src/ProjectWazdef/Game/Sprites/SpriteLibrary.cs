@@ -370,7 +370,9 @@ namespace TheDefender2
 		/// </summary>
 		private void LoadSprites(int workerIndex)
 		{
+#if XBOX
 			Thread.CurrentThread.SetProcessorAffinity(new[] { affrinityIds[workerIndex] });
+#endif
 
 			int local;
 			while ((local = GetNextToCheck()) < toLoad.Count)

@@ -444,7 +444,7 @@ namespace TheDefender2.Tiles
                             else text = "At full health";
                         }
 
-                        SpriteBatch.DrawString(requirementFont, text, position + new Vector2(infoBoxSprite.FrameWidth - 22, (Text != "" ? 225 : 95)) * shop.Scale - requirementFont.MeasureString(text) * shop.Scale * fontScaling, new Color(120, 0, 0, shop.Blending.A), 0f, Vector2.One, shop.Scale * fontScaling, SpriteEffects.None, Scene.GetCursor(Owner.Index).Depth - 0.0000002f);
+                        SpriteBatch.DrawString(requirementFont, text, position + new Vector2(infoBoxSprite.FrameWidth - 22, (Text != "" ? 225 : 95)) * shop.Scale - requirementFont.MeasureString(text) * shop.Scale * fontScaling, new Color(120, 0, 0, (int)shop.Blending.A), 0f, Vector2.One, shop.Scale * fontScaling, SpriteEffects.None, Scene.GetCursor(Owner.Index).Depth - 0.0000002f);
                     }
                     else if (Price > 0)
                     {

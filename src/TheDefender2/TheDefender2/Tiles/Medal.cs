@@ -42,7 +42,7 @@ namespace TheDefender2.Tiles
         /// <summary>
         /// Initializes a new MedalBox object.
         /// </summary>
-        public MedalBox(Scenes.Scene scene, Vector2 position, Player owner, int achievementIndex)
+        public MedalBox(Scene scene, Vector2 position, Player owner, int achievementIndex)
             :base(scene, position, owner)
         {
             AchievementIndex = achievementIndex;

@@ -48,11 +48,11 @@ namespace TheDefender2.Tiles
 					break;
 				case 2:
 				case 3:
-				    if (GameEngine.Difficulty > GameEngine.DifficultyLevel.Normal)
+				    if (GameEngine.Difficulty > Difficulties.Normal)
 						contains = Containables.Ghost;
 				    break;
 				case 4:
-					if (GameEngine.Difficulty > GameEngine.DifficultyLevel.Hard)
+					if (GameEngine.Difficulty > Difficulties.Hard)
 						contains = Containables.Faddy;
 					break;
 			}

@@ -1,10 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using TheDefender2.GameData;
-using TheDefender2.Graphics;
 using TheDefender2.Scenes;
 using TheDefender2.Tiles;
-using TheDefender2.Tiles.Pickups;
 
 namespace TheDefender2.Tiles.Bullets
 {

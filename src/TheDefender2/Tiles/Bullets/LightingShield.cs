@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using TheDefender2.Scenes;
-using TheDefender2.Engine;
 
 namespace TheDefender2.Tiles.Bullets
 {

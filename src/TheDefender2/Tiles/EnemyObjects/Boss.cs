@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TheDefender2.GameData;
-using TheDefender2.Graphics;
 using TheDefender2.Tiles;
 using TheDefender2.Scenes;
 

@@ -101,7 +101,7 @@ namespace TheDefender2.Tiles.EnemyObjects
             }
             else
             {
-                if (GameEngine.Difficulty >= Difficulty.Normal &&
+                if (GameEngine.Difficulty >= Difficulties.Normal &&
                     diveStage == 0 && GameEngine.Random.Next(300) == 0)
                 {
                     diveStage = 1;

@@ -97,7 +97,9 @@ namespace TheDefender2
 
         private void FindCollisions(int workerIndex)
         {
+#if XBOX
             Thread.CurrentThread.SetProcessorAffinity(new int[] {affrinityIds[workerIndex]});
+#endif
             workEvents[workerIndex].WaitOne();
             while (!disposed)
             {
@@ -194,7 +196,7 @@ namespace TheDefender2
             {
                 if (entity != ignore && CollisionPoint(point, entity))
                 {
-                    return entity;
+                    return (GameObject)entity;
                 }
             }
             return null;
@@ -224,7 +226,7 @@ namespace TheDefender2
             {
                 if (entity != ignore && CollisionRectangle(area, entity))
                 {
-                    return entity;
+                    return (GameObject)entity;
                 }
             }
             return null;

@@ -368,8 +368,8 @@ namespace TheDefender2.Scenes
                 //Place a GUI for each player right next to the view. With a width that is equally divided
                 float distance = View.SafeArea.Width / 1200f;
                 Vector2 corner = new Vector2(Math.Max(25 * distance, View.SafeArea.Left), View.SafeArea.Top + 55 * distance);
-                float width = (View.Width - corner.X * 2) / (float)GameEngine.Players;
-                PlayerGUI gui = new PlayerGUI(this, new Vector2(corner.X + width * i, corner.Y), players[i], width - 50 * distance);
+                float guiWidth = (View.Width - corner.X * 2) / (float)GameEngine.Players;
+                PlayerGUI gui = new PlayerGUI(this, new Vector2(corner.X + guiWidth * i, corner.Y), players[i], guiWidth - 50 * distance);
                 gui.Scale = new Vector2(distance);
             }
             spawnTimer = new Timer(this, this);

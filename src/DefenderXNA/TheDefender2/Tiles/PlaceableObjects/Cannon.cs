@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using TheDefender2.Scenes;
 using TheDefender2.Tiles.Bullets;
 using TheDefender2.Tiles.EnemyObjects;
-using XNAUtility;
 
 namespace TheDefender2.Tiles.PlaceableObjects
 {

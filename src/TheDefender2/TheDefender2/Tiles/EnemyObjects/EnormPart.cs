@@ -99,7 +99,7 @@ namespace TheDefender2.Tiles.EnemyObjects
                     ((EnormPart)FollowPart).FollowerPart = FollowerPart;
             }
 
-            if (GameEngine.Difficulty != GameEngine.DIFFICULTY_NORMAL && SpawnPoison)
+            if (GameEngine.Difficulty != Difficulties.Normal && SpawnPoison)
             {
                 AudioPlayer.PlaySound("Poison");
                 Player target = ((Player)Scene.Nearest(Position, typeof(Player)));

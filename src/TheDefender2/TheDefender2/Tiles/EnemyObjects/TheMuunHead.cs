@@ -58,7 +58,7 @@ namespace TheDefender2.Tiles.EnemyObjects
             FrameSpeed = 0;
             Appeared = true;
 
-            if (GameEngine.Difficulty != Difficulties.Easy)
+            if (GameEngine.Difficulty != Difficulties.Normal)
             {
                 Timer createGhostsTimer = new Timer(this);
                 createGhostsTimer.Alarm += delegate(Timer sender)
@@ -101,7 +101,7 @@ namespace TheDefender2.Tiles.EnemyObjects
         {
             body.Gravity = 0.5f;
 
-            if (GameEngine.Difficulty == Difficulties.Easy || GameEngine.Difficulty == Difficulties.Hard)
+            if (GameEngine.Difficulty == Difficulties.Normal || GameEngine.Difficulty == Difficulties.Hard)
             {
                 IEnumerable<Tile> enemy = Scene.GetEntities(typeof(Enemy));
 
@@ -111,7 +111,7 @@ namespace TheDefender2.Tiles.EnemyObjects
                 }
             }
 
-            if (GameEngine.Difficulty == Difficulties.Easy)
+            if (GameEngine.Difficulty == Difficulties.Normal)
             {
                 body.Speed = 10;
                 body.Direction = 0;

@@ -40,7 +40,7 @@ namespace TheDefender2.Tiles
             }
         }
 
-        public Cursor(Scenes.Scene scene, PlayerIndex owner, bool isInterface)
+        public Cursor(Scene scene, PlayerIndex owner, bool isInterface)
             : base(scene, Vector2.Zero)
         {
             this.Owner = owner;

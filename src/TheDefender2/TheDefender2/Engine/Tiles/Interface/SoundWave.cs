@@ -5,7 +5,7 @@ namespace TheDefender2.Tiles
 {
     public class SoundWave : GameObject
     {
-        public SoundWave(Scenes.Scene scene, Vector2 position)
+        public SoundWave(Scene scene, Vector2 position)
             : base(scene, position)
         {
             this.Sprite = this.SpriteLibrary.Get("SoundWave");

@@ -26,7 +26,7 @@ namespace TheDefender2.Tiles
         private SpriteFont font;
         private string message = "";
 
-        public Text(Scenes.Scene scene, Vector2 position) : base(scene, position)
+        public Text(Scene scene, Vector2 position) : base(scene, position)
         {
             this.font = this.Game.Content.Load<SpriteFont>("Fonts/MenuBottom");
         }
