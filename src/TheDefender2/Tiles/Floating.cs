@@ -71,6 +71,7 @@ namespace TheDefender2.Tiles
 
         public void Reset()
         {
+            fade = false;
             fadeTimer.Start(50);
             Speed = 1;
             DepthValue = -1000;

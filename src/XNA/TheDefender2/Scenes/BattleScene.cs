@@ -773,7 +773,7 @@ namespace TheDefender2.Scenes
             int playerNumber = GetPlayerNumber(owner);
 
             shops[playerNumber].Hide();
-            cursors[playerNumber].Visible = false;
+            cursors[(int)owner.Index].Visible = false;
 
             Placeable o = null;
 

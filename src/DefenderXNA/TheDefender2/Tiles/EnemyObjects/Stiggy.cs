@@ -86,7 +86,7 @@ namespace TheDefender2.Tiles.EnemyObjects
                 Vector2 direction = stickToPlayer.Position - new Vector2(0, 50);
                 stickOffset = Vector2.Distance(Position, direction);
                 stickOffsetAngle = HelpFunctions.Angle(Position, direction);
-                if (player.SpriteEffect == SpriteEffects.FlipVertically)
+                if (player.SpriteEffect == SpriteEffects.FlipHorizontally)
                 {
                     stickOffsetAngle *= -1;
                 }

@@ -20,7 +20,7 @@ namespace TheDefender2.Tiles
             {
                 this.Alpha -= 0.1f;
             }
-            if (this.Alpha < 0)
+            if (this.Alpha <= 0)
             {
                 this.Destroy();
             }
