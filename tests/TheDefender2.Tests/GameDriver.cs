@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using System.Threading;
 using EasyStorage;
 using Microsoft.Xna.Framework;
+using TheDefender2.Scenes;
 
 namespace TheDefender2.Tests
 {
@@ -30,9 +34,42 @@ namespace TheDefender2.Tests
         {
             // Mesa's GLX crashes when SDL opens a second window after quitting in the same process; EGL does not.
             setenv("SDL_VIDEO_X11_FORCE_EGL", "1", 1);
+            foreach (string library in new[] { "libEGL.so.1", "libEGL_mesa.so.0", "libGL.so.1", "libGLX.so.0", "libGLdispatch.so.0", "libglapi.so.0" })
+                NativeLibrary.TryLoad(library, out IntPtr handle);
         }
 
-        public GameDriver(string saveRoot) : this(CreateEngine(saveRoot)) { }
+        public GameDriver(string saveRoot) : this(OnGameThread(() => CreateEngine(saveRoot))) { }
+
+        private static readonly BlockingCollection<Action> gameThreadWork = StartGameThread();
+
+        /// <summary>SDL and GL want every game of the process on the same thread: all of them run on this one.</summary>
+        private static BlockingCollection<Action> StartGameThread()
+        {
+            BlockingCollection<Action> work = new BlockingCollection<Action>();
+            Thread thread = new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.Start();
+            return work;
+        }
+
+        public static T OnGameThread<T>(Func<T> function)
+        {
+            T result = default(T);
+            ExceptionDispatchInfo error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                gameThreadWork.Add(() =>
+                {
+                    try { result = function(); }
+                    catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (error != null)
+                error.Throw();
+            return result;
+        }
 
         private GameDriver(GameEngine engine) : base(engine)
         {
@@ -97,17 +134,66 @@ namespace TheDefender2.Tests
             return Do(() => Set(pad, button, true)).Wait(4).Do(() => Set(pad, button, false)).Wait(4);
         }
 
+        /// <summary>Attaches a pad and skips the logo and the intro with A, as a player may, until the menu shows.</summary>
+        public GameDriver ToMenu()
+        {
+            int pad = AttachPad();
+            return Until(() =>
+            {
+                Set(pad, A, Frame % 6 < 3 && Engine.CurrentScene is VDScene || Engine.CurrentScene is IntroScene && Frame % 6 < 3);
+                return Engine.CurrentScene is MenuScene;
+            }).Do(() => Set(pad, A, false)).Wait(3);
+        }
+
+        /// <summary>Steers a player's cursor with the left stick onto a point of the screen.</summary>
+        public GameDriver MoveCursor(int pad, Func<Vector2> screenTarget)
+        {
+            int stillThere = 0;
+            return Until(() =>
+            {
+                Vector2 distance = screenTarget() - Engine.CurrentScene.GetCursor((PlayerIndex)pad).Position;
+                bool there = Math.Abs(distance.X) < 4 && Math.Abs(distance.Y) < 4;
+                Axis(pad, LeftX, there ? (short)0 : Steer(distance.X));
+                Axis(pad, LeftY, there ? (short)0 : Steer(distance.Y));
+                // the stick is read a frame late: the cursor has to stay there once it is let go
+                stillThere = there ? stillThere + 1 : 0;
+                return stillThere > 3;
+            });
+        }
+
+        /// <summary>Moves a player's cursor onto a tile of the scene and presses A.</summary>
+        public GameDriver Click(int pad, Func<Tile> tile)
+        {
+            return MoveCursor(pad, () => Engine.CurrentScene.View.WorldToScreen(ToVector(tile().BoundingBox.Center))).Press(pad, A);
+        }
+
+        private static Vector2 ToVector(Point point)
+        {
+            return new Vector2(point.X, point.Y);
+        }
+
+        private static short Steer(float distance)
+        {
+            if (Math.Abs(distance) < 4)
+                return 0;
+            return (short)(Math.Sign(distance) * MathHelper.Clamp(Math.Abs(distance) / 15f, 0.4f, 1f) * 32767);
+        }
+
         /// <summary>Runs the game's own loop until every step is done.</summary>
         public void Run()
         {
-            try
+            OnGameThread(() =>
             {
-                Engine.Run();
-            }
-            finally
-            {
-                Engine.Dispose();
-            }
+                try
+                {
+                    Engine.Run();
+                }
+                finally
+                {
+                    Engine.Dispose();
+                }
+                return true;
+            });
             if (steps.Count > 0)
                 throw new TimeoutException("A step of the test never finished (frame " + Frame + ")");
         }
