@@ -97,6 +97,9 @@ namespace TheDefender2.Tests
         {
             int device = SDL_JoystickAttachVirtual(1, 6, 15, 0);
             pads.Add(SDL_JoystickOpen(device));
+            // a virtual trigger at rest is at the bottom of its axis
+            Axis(pads.Count - 1, TriggerLeft, short.MinValue);
+            Axis(pads.Count - 1, TriggerRight, short.MinValue);
             return pads.Count - 1;
         }
 
@@ -129,6 +132,12 @@ namespace TheDefender2.Tests
         }
 
         /// <summary>Holds a button for a few frames, then lets it go.</summary>
+        /// <summary>Pulls a trigger for a few frames, then lets it go.</summary>
+        public GameDriver Pull(int pad, int trigger)
+        {
+            return Do(() => Axis(pad, trigger, short.MaxValue)).Wait(4).Do(() => Axis(pad, trigger, short.MinValue)).Wait(4);
+        }
+
         public GameDriver Press(int pad, int button)
         {
             return Do(() => Set(pad, button, true)).Wait(4).Do(() => Set(pad, button, false)).Wait(4);
@@ -143,6 +152,24 @@ namespace TheDefender2.Tests
                 Set(pad, A, Frame % 6 < 3 && Engine.CurrentScene is VDScene || Engine.CurrentScene is IntroScene && Frame % 6 < 3);
                 return Engine.CurrentScene is MenuScene;
             }).Do(() => Set(pad, A, false)).Wait(3);
+        }
+
+        /// <summary>Joins the given pads (with the first one's pad already attached by ToMenu) and starts the battle.</summary>
+        public GameDriver ToBattle(int startState = 0, int players = 1)
+        {
+            ToMenu().Do(() => Engine.StartState = startState);
+            for (int pad = 0; pad < players; pad++)
+            {
+                if (pad > 0)
+                    Do(() => AttachPad());
+                Press(pad, Start);
+            }
+            return Press(0, Start).Until(() => Engine.CurrentScene is BattleScene);
+        }
+
+        public BattleScene Battle
+        {
+            get { return (BattleScene)Engine.CurrentScene; }
         }
 
         /// <summary>Steers a player's cursor with the left stick onto a point of the screen.</summary>

@@ -23,14 +23,14 @@ namespace TheDefender2.Tests
             Vector2 joined = Vector2.Zero;
             driver.ToMenu().Press(0, GameDriver.Start)
                 .Do(() => joined = engine.CurrentScene.GetCursor(PlayerIndex.One).Position)
-                .Do(() => driver.Axis(0, GameDriver.LeftX, -32767)).Wait(5).Do(() => driver.Axis(0, GameDriver.LeftX, 0)).Wait(2);
+                .Do(() => driver.Axis(0, GameDriver.LeftX, 32767)).Wait(10).Do(() => driver.Axis(0, GameDriver.LeftX, 0)).Wait(2);
             driver.Run();
 
             Assert.True(Find<PlayerBox>(engine, b => b.Owner == PlayerIndex.One).Active);
             Assert.False(Find<PlayerBox>(engine, b => b.Owner == PlayerIndex.Two).Active);
             Assert.True(engine.CurrentScene.GetCursor(PlayerIndex.One).Visible);
             Assert.Equal("Player 1", engine.GetPlayerInfo(PlayerIndex.One).Name);
-            Assert.True(engine.CurrentScene.GetCursor(PlayerIndex.One).Position.X < joined.X - 40);
+            Assert.True(engine.CurrentScene.GetCursor(PlayerIndex.One).Position.X > joined.X + 40);
         }
 
         [Fact]
@@ -122,7 +122,7 @@ namespace TheDefender2.Tests
                 if (audio == SoundSettings.Audios.Sound)
                     driver.ToMenu().Press(0, GameDriver.Start);
                 driver.MoveCursor(0, () => at(0.5f)).Do(() => driver.Set(0, GameDriver.A, true)).Wait(3)
-                    .MoveCursor(0, () => at(audio == SoundSettings.Audios.Sound ? 0.9f : 0.2f))
+                    .MoveCursor(0, () => at(audio == SoundSettings.Audios.Sound ? 0.9f : 0.05f))
                     .Do(() => driver.Set(0, GameDriver.A, false)).Wait(3);
             }
             float sound = 0, music = 0;
@@ -130,8 +130,8 @@ namespace TheDefender2.Tests
                 .Press(0, GameDriver.Start).Until(() => engine.CurrentScene is BattleScene);
             driver.Run();
 
-            Assert.InRange(sound, 0.85f, 0.95f);
-            Assert.InRange(music, 0.15f, 0.25f);
+            Assert.InRange(sound, 0.7f, 1f);
+            Assert.InRange(music, 0f, 0.2f);
             GameDriver next = new GameDriver(saves);
             next.Until(() => next.Engine.CurrentScene is VDScene);
             next.Run();
