@@ -178,5 +178,119 @@ namespace TheDefender2.Tests
 
             Assert.Contains(driver.Battle.GetEntities(typeof(Floating)).Cast<Floating>(), f => f.Visible && f.Blending.R == 170 && f.Blending.G == 190);
         }
+
+        private static Vector2 HoverPoint(BuyArea area)
+        {
+            float factor = area.Scale.Y / area.Area.Height * area.Sprite.FrameHeight;
+            return area.Position + new Vector2(area.HoverArea.Center.X, area.HoverArea.Center.Y) * factor;
+        }
+
+        private static GameDriver Buy(GameDriver driver, Func<BuyArea, bool> which, int button = GameDriver.A)
+        {
+            Func<BuyArea> area = () => driver.Battle.GetEntities(typeof(BuyArea)).Cast<BuyArea>().First(which);
+            return driver.MoveCursor(0, () => HoverPoint(area())).Wait(2).Press(0, button);
+        }
+
+        private static GameDriver ToShop(GameDriver driver, int startState = 1)
+        {
+            return driver.ToBattle(startState).Until(() => driver.Battle.GetEntities(typeof(Shop)).Cast<Shop>().All(s => s.Alpha == 1));
+        }
+
+        [Fact]
+        public void TheShopSellsAttributesItemsAndQuickButtonsFailsWhatCannotBeHadAndStartEndsIt()
+        {
+            GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
+            Func<Player> player = () => FirstPlayer(driver);
+            int start = 0, afterStrength = 0, afterWeapon = 0, afterFail = 0;
+            bool medals = false;
+            ToShop(driver).Do(() => start = player().Money);
+            Buy(driver, b => b.Title == "Strength").Do(() => afterStrength = player().Money);
+            Buy(driver, b => b.Changes == BuyArea.Parts.Weapon).Do(() => afterWeapon = player().Money);
+            Buy(driver, b => b.Ability == Abilities.Boomerang, GameDriver.X);
+            Buy(driver, b => b.Title == "Lighting wizard").Do(() => afterFail = player().Money)
+                .Press(0, GameDriver.RightShoulder)
+                .Do(() => medals = driver.Battle.GetEntities(typeof(MedalBox)).All(m => m.Visible))
+                .Press(0, GameDriver.Start).Until(() => driver.Battle.Wave == 10);
+            driver.Run();
+
+            Assert.Equal(11, player().Strength);
+            Assert.Equal(start - 350, afterStrength);
+            Assert.Equal(1, player().WeaponImage);
+            Assert.Equal(afterStrength - driver.Engine.GetItem(Items.Weapon, 0).Price, afterWeapon);
+            Assert.Equal(Abilities.Boomerang, player().GetQuickButton(QuickButtons.X));
+            Assert.Equal(afterWeapon, afterFail);
+            Assert.True(medals);
+        }
+
+        private static GameDriver Place<T>(GameDriver driver, string title, Func<T, Vector2> at = null) where T : Placeable
+        {
+            Func<T> placing = () => driver.Battle.GetEntities(typeof(T)).Cast<T>().FirstOrDefault(p => p.Positioning);
+            Buy(driver, b => b.Title == title).Until(() => placing() != null);
+            if (at != null)
+                driver.MoveCursor(0, () => placing().VirtualMouse, () => at(placing()));
+            return driver.Until(() => { driver.Set(0, GameDriver.A, driver.Frame % 6 < 3); return placing() == null; })
+                .Do(() => driver.Set(0, GameDriver.A, false))
+                .Until(() => driver.Battle.GetEntities(typeof(Shop)).Cast<Shop>().All(s => s.Alpha == 1));
+        }
+
+        [Fact]
+        public void BoughtUnitsArePlacedOrAbortedAndThePlacedOnesFight()
+        {
+            GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
+            Func<Player> player = () => FirstPlayer(driver);
+            Func<int, Tiles.PlaceableObjects.Castle> castleAt = n => driver.Battle.GetEntities(typeof(Tiles.PlaceableObjects.Castle)).Cast<Tiles.PlaceableObjects.Castle>().ElementAt(n);
+            Func<Tiles.PlaceableObjects.Castle> castle = () => castleAt(0);
+            int beforeEye = 0, afterAbort = 0;
+            bool arrows = false, bolts = false, lightings = false;
+            ToShop(driver, 4);
+            Place<Tiles.PlaceableObjects.Castle>(driver, "Castle");
+            Place<Tiles.PlaceableObjects.Castle>(driver, "Castle", c => new Vector2(castle().Position.X - 75, c.VirtualMouse.Position.Y));
+            Buy(driver, b => b.Title == "Watchful eye").Do(() => beforeEye = player().Money + 300)
+                .Until(() => driver.Battle.GetEntities(typeof(Tiles.PlaceableObjects.WatchfulEye)).Any())
+                .Press(0, GameDriver.B).Until(() => driver.Battle.GetEntities(typeof(Shop)).Cast<Shop>().All(s => s.Alpha == 1))
+                .Do(() => afterAbort = player().Money);
+            Place<Tiles.PlaceableObjects.Archer>(driver, "Archer", u => new Vector2(castle().UnitStandArea.Left + 50, castle().UnitStandArea.Top - 50));
+            Place<Tiles.PlaceableObjects.Cannon>(driver, "Cannon", u => new Vector2(castleAt(1).UnitStandArea.Left + 150, castleAt(1).UnitStandArea.Top - 50));
+            Place<Tiles.PlaceableObjects.Wizard>(driver, "Lighting wizard", u => new Vector2(castle().UnitStandArea.Left + 200, castle().UnitStandArea.Top - 50));
+            driver.Press(0, GameDriver.Start).Until(() =>
+            {
+                player().Heal(player().LifeMax);
+                arrows |= driver.Battle.GetEntities(typeof(Arrow)).Any();
+                bolts |= driver.Battle.GetEntities(typeof(CannonBolt)).Any();
+                lightings |= driver.Battle.GetEntities(typeof(ChainLighting)).Any();
+                return arrows && bolts && lightings;
+            });
+            driver.Run();
+
+            Assert.Equal(beforeEye, afterAbort);
+            Assert.True(arrows && bolts && lightings);
+        }
+
+        [Fact]
+        public void ADeadPlayerLeavesATombstoneWhereAnotherPlayerResurrectsThem()
+        {
+            GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
+            Func<int, Player> player = n => driver.Battle.GetEntities(typeof(Player)).Cast<Player>().ElementAt(n);
+            Func<Tombstone> stone = () => driver.Battle.GetEntities(typeof(Tombstone)).Cast<Tombstone>().FirstOrDefault();
+            bool dead = false, lit = false;
+            driver.ToBattle(0, 2).Wait(10).Do(() => player(1).TakeDamage(10000))
+                .Until(() => stone() != null).Do(() => dead = !player(1).Enabled && !player(1).Visible)
+                .Until(() =>
+                {
+                    player(0).Heal(player(0).LifeMax);
+                    float distance = stone() == null ? 0 : stone().Position.X - player(0).Position.X;
+                    driver.Set(0, GameDriver.DPadRight, distance > 15);
+                    driver.Set(0, GameDriver.DPadLeft, distance < -15);
+                    driver.Set(0, GameDriver.DPadDown, Math.Abs(distance) <= 15 && driver.Frame % 6 < 3);
+                    lit |= driver.Battle.GetEntities(typeof(ResurrectLight)).Any();
+                    return player(1).Enabled;
+                });
+            driver.Run();
+
+            Assert.True(dead);
+            Assert.True(player(1).Visible && player(1).Life > 0);
+            Assert.True(lit);
+            Assert.Null(stone());
+        }
     }
 }

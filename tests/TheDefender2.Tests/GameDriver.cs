@@ -8,6 +8,7 @@ using System.Threading;
 using EasyStorage;
 using Microsoft.Xna.Framework;
 using TheDefender2.Scenes;
+using TheDefender2.Tiles;
 
 namespace TheDefender2.Tests
 {
@@ -23,7 +24,7 @@ namespace TheDefender2.Tests
 
         private readonly Queue<Func<bool>> steps = new Queue<Func<bool>>();
         private readonly List<IntPtr> pads = new List<IntPtr>();
-        private int stepFrames;
+        private int stepFrames, stepsDone;
 
         public GameEngine Engine { get; private set; }
         public int Frame { get; private set; }
@@ -175,10 +176,16 @@ namespace TheDefender2.Tests
         /// <summary>Steers a player's cursor with the left stick onto a point of the screen.</summary>
         public GameDriver MoveCursor(int pad, Func<Vector2> screenTarget)
         {
+            return MoveCursor(pad, () => Engine.CurrentScene.GetCursor((PlayerIndex)pad), screenTarget);
+        }
+
+        /// <summary>Steers a cursor of a player (the scene's, or a placeable's virtual one) onto a point.</summary>
+        public GameDriver MoveCursor(int pad, Func<Cursor> cursor, Func<Vector2> target)
+        {
             int stillThere = 0;
             return Until(() =>
             {
-                Vector2 distance = screenTarget() - Engine.CurrentScene.GetCursor((PlayerIndex)pad).Position;
+                Vector2 distance = target() - cursor().Position;
                 bool there = Math.Abs(distance.X) < 4 && Math.Abs(distance.Y) < 4;
                 Axis(pad, LeftX, there ? (short)0 : Steer(distance.X));
                 Axis(pad, LeftY, there ? (short)0 : Steer(distance.Y));
@@ -222,7 +229,7 @@ namespace TheDefender2.Tests
                 return true;
             });
             if (steps.Count > 0)
-                throw new TimeoutException("A step of the test never finished (frame " + Frame + ")");
+                throw new TimeoutException("Step " + stepsDone + " of the test never finished (frame " + Frame + ")");
         }
 
         public override void Update(GameTime gameTime)
@@ -232,6 +239,7 @@ namespace TheDefender2.Tests
             {
                 steps.Dequeue();
                 stepFrames = 0;
+                stepsDone++;
             }
             if (steps.Count == 0 || ++stepFrames > StepTimeout)
                 Engine.Exit();
