@@ -252,13 +252,20 @@ namespace TheDefender2.Tests
             Place<Tiles.PlaceableObjects.Archer>(driver, "Archer", u => new Vector2(castle().UnitStandArea.Left + 50, castle().UnitStandArea.Top - 50));
             Place<Tiles.PlaceableObjects.Cannon>(driver, "Cannon", u => new Vector2(castleAt(1).UnitStandArea.Left + 150, castleAt(1).UnitStandArea.Top - 50));
             Place<Tiles.PlaceableObjects.Wizard>(driver, "Lighting wizard", u => new Vector2(castle().UnitStandArea.Left + 200, castle().UnitStandArea.Top - 50));
+            Place<Tiles.PlaceableObjects.Stair>(driver, "Stair", u => new Vector2(castle().Position.X + 200, driver.Battle.GROUND_LEVEL - 10));
+            float climbed = float.MaxValue;
             driver.Press(0, GameDriver.Start).Until(() =>
             {
+                float distance = castle().Position.X + 200 - player().Position.X;
+                driver.Set(0, GameDriver.DPadRight, distance > 15);
+                driver.Set(0, GameDriver.DPadLeft, distance < -15);
+                driver.Set(0, GameDriver.DPadDown, Math.Abs(distance) <= 15 && driver.Frame % 6 < 3);
+                climbed = Math.Min(climbed, player().Position.Y);
                 player().Heal(player().LifeMax);
                 arrows |= driver.Battle.GetEntities(typeof(Arrow)).Any();
                 bolts |= driver.Battle.GetEntities(typeof(CannonBolt)).Any();
                 lightings |= driver.Battle.GetEntities(typeof(ChainLighting)).Any();
-                return arrows && bolts && lightings;
+                return arrows && bolts && lightings && climbed < driver.Battle.GROUND_LEVEL - 300;
             });
             driver.Run();
 
