@@ -133,12 +133,6 @@ namespace TheDefender2.Tests
         }
 
         /// <summary>Holds a button for a few frames, then lets it go.</summary>
-        /// <summary>Pulls a trigger for a few frames, then lets it go.</summary>
-        public GameDriver Pull(int pad, int trigger)
-        {
-            return Do(() => Axis(pad, trigger, short.MaxValue)).Wait(4).Do(() => Axis(pad, trigger, short.MinValue)).Wait(4);
-        }
-
         public GameDriver Press(int pad, int button)
         {
             return Do(() => Set(pad, button, true)).Wait(4).Do(() => Set(pad, button, false)).Wait(4);
