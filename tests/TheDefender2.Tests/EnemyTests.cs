@@ -38,7 +38,8 @@ namespace TheDefender2.Tests
                     table.Add(engine.GetEnemy((Enemies)i).Type);
                 }
             });
-            Fight.Start(driver, 0, Difficulties.Hard).Until(() => { look(); return moved.IsSupersetOf(table); });
+            // They come, and Handsy grabs the player (before the swings kill the Handsys around him)
+            Fight.Start(driver, 0, Difficulties.Hard).Until(() => { look(); return moved.IsSupersetOf(table) && grabbed; });
             // Charged swings: one of each kind is put on the weapon (its bounds along, as an egg hatches right there)
             // until the weapon struck that kind; so many at once would kill the player
             driver.Until(() =>
@@ -54,13 +55,13 @@ namespace TheDefender2.Tests
                 }
                 return struck.IsSupersetOf(table);
             });
-            // The others come and attack: Handsy grabs, Spite spits, eggs hatch, Telephony makes illusions
+            // The others come and attack: Spite spits, eggs hatch, Telephony makes illusions
             driver.Until(() =>
             {
                 look();
                 Fight.Player(engine).Invulnerable = false;
                 driver.Axis(0, GameDriver.TriggerRight, short.MinValue);
-                return Fight.Player(engine).Tanked > 0 && grabbed && spawned.IsSupersetOf(new[] { typeof(Stiggy), typeof(Spiteling), typeof(GhostIllusion) });
+                return Fight.Player(engine).Tanked > 0 && spawned.IsSupersetOf(new[] { typeof(Stiggy), typeof(Spiteling), typeof(GhostIllusion) });
             });
             // Fireballs until the wave is over: all died
             driver.Until(() =>
