@@ -201,13 +201,16 @@ namespace TheDefender2.Tests
         {
             GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
             Func<Player> player = () => FirstPlayer(driver);
-            int start = 0, afterStrength = 0, afterWeapon = 0, afterFail = 0;
+            int start = 0, afterStrength = 0, afterWeapon = 0, afterFail = 0, afterMedalFail = 0;
             bool medals = false;
             ToShop(driver).Do(() => start = player().Money);
             Buy(driver, b => b.Title == "Strength").Do(() => afterStrength = player().Money);
             Buy(driver, b => b.Changes == BuyArea.Parts.Weapon).Do(() => afterWeapon = player().Money);
             Buy(driver, b => b.Ability == Abilities.Boomerang, GameDriver.X);
-            Buy(driver, b => b.Title == "Lighting wizard").Do(() => afterFail = player().Money)
+            Buy(driver, b => b.Title == "Lighting wizard").Do(() => afterFail = player().Money).Do(() => player().Money = 5000);
+            // The third weapon needs three medals: the player has one
+            Buy(driver, b => b.Changes == BuyArea.Parts.Weapon);
+            Buy(driver, b => b.Changes == BuyArea.Parts.Weapon).Do(() => afterMedalFail = player().Money)
                 .Press(0, GameDriver.RightShoulder)
                 .Do(() => medals = driver.Battle.GetEntities(typeof(MedalBox)).All(m => m.Visible))
                 .Press(0, GameDriver.Start).Until(() => driver.Battle.Wave == 10);
@@ -215,7 +218,8 @@ namespace TheDefender2.Tests
 
             Assert.Equal(11, player().Strength);
             Assert.Equal(start - 350, afterStrength);
-            Assert.Equal(1, player().WeaponImage);
+            Assert.Equal(2, player().WeaponImage);
+            Assert.Equal(5000 - driver.Engine.GetItem(Items.Weapon, 1).Price, afterMedalFail);
             Assert.Equal(afterStrength - driver.Engine.GetItem(Items.Weapon, 0).Price, afterWeapon);
             Assert.Equal(Abilities.Boomerang, player().GetQuickButton(QuickButtons.X));
             Assert.Equal(afterWeapon, afterFail);
@@ -234,14 +238,14 @@ namespace TheDefender2.Tests
         }
 
         [Fact]
-        public void BoughtUnitsArePlacedOrAbortedAndThePlacedOnesFight()
+        public void BoughtUnitsArePlacedOrAbortedAndThePlacedOnesDoTheirWork()
         {
             GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
             Func<Player> player = () => FirstPlayer(driver);
             Func<int, Tiles.PlaceableObjects.Castle> castleAt = n => driver.Battle.GetEntities(typeof(Tiles.PlaceableObjects.Castle)).Cast<Tiles.PlaceableObjects.Castle>().ElementAt(n);
             Func<Tiles.PlaceableObjects.Castle> castle = () => castleAt(0);
             int beforeEye = 0, afterAbort = 0;
-            bool arrows = false, bolts = false, lightings = false;
+            bool arrows = false, bolts = false, lightings = false, seen = false;
             ToShop(driver, 4);
             Place<Tiles.PlaceableObjects.Castle>(driver, "Castle");
             Place<Tiles.PlaceableObjects.Castle>(driver, "Castle", c => new Vector2(castle().Position.X - 75, c.VirtualMouse.Position.Y));
@@ -253,7 +257,9 @@ namespace TheDefender2.Tests
             Place<Tiles.PlaceableObjects.Cannon>(driver, "Cannon", u => new Vector2(castleAt(1).UnitStandArea.Left + 150, castleAt(1).UnitStandArea.Top - 50));
             Place<Tiles.PlaceableObjects.Wizard>(driver, "Lighting wizard", u => new Vector2(castle().UnitStandArea.Left + 200, castle().UnitStandArea.Top - 50));
             Place<Tiles.PlaceableObjects.Stair>(driver, "Stair", u => new Vector2(castle().Position.X + 200, driver.Battle.GROUND_LEVEL - 10));
+            Place<Tiles.PlaceableObjects.WatchfulEye>(driver, "Watchful eye", u => new Vector2(castleAt(1).Position.X + 50, castleAt(1).UnitStandArea.Top - 50));
             float climbed = float.MaxValue;
+            Nightmare watched = null;
             driver.Press(0, GameDriver.Start).Until(() =>
             {
                 float distance = castle().Position.X + 200 - player().Position.X;
@@ -265,12 +271,16 @@ namespace TheDefender2.Tests
                 arrows |= driver.Battle.GetEntities(typeof(Arrow)).Any();
                 bolts |= driver.Battle.GetEntities(typeof(CannonBolt)).Any();
                 lightings |= driver.Battle.GetEntities(typeof(ChainLighting)).Any();
-                return arrows && bolts && lightings && climbed < driver.Battle.GROUND_LEVEL - 300;
+                // The eye shows a nightmare beside it, far from the player
+                if (watched == null || watched.IsDestroyed)
+                    watched = new Nightmare(driver.Battle, driver.Battle.GetEntities(typeof(Tiles.PlaceableObjects.WatchfulEye)).Single().Position - new Vector2(0, 100));
+                seen |= watched.AlphaGoto > 0.75f && Vector2.Distance(watched.Position, player().Position) > 400;
+                return arrows && bolts && lightings && seen && climbed < driver.Battle.GROUND_LEVEL - 300;
             });
             driver.Run();
 
             Assert.Equal(beforeEye, afterAbort);
-            Assert.True(arrows && bolts && lightings);
+            Assert.True(arrows && bolts && lightings && seen);
         }
 
         [Fact]
