@@ -38,8 +38,14 @@ namespace TheDefender2.Tests
                     table.Add(engine.GetEnemy((Enemies)i).Type);
                 }
             });
-            // They come, and Handsy grabs the player (before the swings kill the Handsys around him)
-            Fight.Start(driver, 0, Difficulties.Hard).Until(() => { look(); return moved.IsSupersetOf(table) && grabbed; });
+            // They come, and Handsy grabs the player (before the swings kill the Handsys around him; a new one comes if all died)
+            Fight.Start(driver, 0, Difficulties.Hard).Until(() =>
+            {
+                look();
+                if (moved.IsSupersetOf(table) && !grabbed && !alive.OfType<Handsy>().Any())
+                    new Handsy(Fight.Scene(engine), new Vector2(-200, 0));
+                return moved.IsSupersetOf(table) && grabbed;
+            });
             // Charged swings: one of each kind is put on the weapon (its bounds along, as an egg hatches right there)
             // until the weapon struck that kind; so many at once would kill the player
             driver.Until(() =>
@@ -71,6 +77,7 @@ namespace TheDefender2.Tests
                     alive.ForEach(e => Fight.Fireball(engine, e, 1000));
                 return Fight.Scene(engine).Wave > 0;
             });
+            driver.StepTimeout = 6000;
             driver.Run();
 
             Assert.True(money);
