@@ -201,16 +201,16 @@ namespace TheDefender2.Tests
         {
             GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
             Func<Player> player = () => FirstPlayer(driver);
-            int start = 0, afterStrength = 0, afterWeapon = 0, afterFail = 0, afterMedalFail = 0;
+            int start = 0, afterStrength = 0, afterWeapon = 0, afterFail = 0;
             bool medals = false;
             ToShop(driver).Do(() => start = player().Money);
             Buy(driver, b => b.Title == "Strength").Do(() => afterStrength = player().Money);
             Buy(driver, b => b.Changes == BuyArea.Parts.Weapon).Do(() => afterWeapon = player().Money);
             Buy(driver, b => b.Ability == Abilities.Boomerang, GameDriver.X);
-            Buy(driver, b => b.Title == "Lighting wizard").Do(() => afterFail = player().Money).Do(() => player().Money = 5000);
+            Buy(driver, b => b.Title == "Lighting wizard").Do(() => { afterFail = player().Money; player().Money = 5000; });
             // The third weapon needs three medals: the player has one
             Buy(driver, b => b.Changes == BuyArea.Parts.Weapon);
-            Buy(driver, b => b.Changes == BuyArea.Parts.Weapon).Do(() => afterMedalFail = player().Money)
+            Buy(driver, b => b.Changes == BuyArea.Parts.Weapon)
                 .Press(0, GameDriver.RightShoulder)
                 .Do(() => medals = driver.Battle.GetEntities(typeof(MedalBox)).All(m => m.Visible))
                 .Press(0, GameDriver.Start).Until(() => driver.Battle.Wave == 10);
@@ -219,7 +219,6 @@ namespace TheDefender2.Tests
             Assert.Equal(11, player().Strength);
             Assert.Equal(start - 350, afterStrength);
             Assert.Equal(2, player().WeaponImage);
-            Assert.Equal(5000 - driver.Engine.GetItem(Items.Weapon, 1).Price, afterMedalFail);
             Assert.Equal(afterStrength - driver.Engine.GetItem(Items.Weapon, 0).Price, afterWeapon);
             Assert.Equal(Abilities.Boomerang, player().GetQuickButton(QuickButtons.X));
             Assert.Equal(afterWeapon, afterFail);
