@@ -99,6 +99,7 @@ namespace TheDefender2
 
         private AudioListener audioListener;
         private List<Effect> playingEffects;
+        private Dictionary<string, Cue> playedCues = new Dictionary<string, Cue>();
         private bool soundEnabled;
         private View view;
         private GameEngine engine;
@@ -177,12 +178,15 @@ namespace TheDefender2
         public void PlaySound(string name, float volume)
         {
             this.GetCategory("Default").SetVolume(volume * this.SoundVolumeSetting);
-            this.sounds.PlayCue(name);
+            Cue cue = this.sounds.GetCue(name);
+            cue.Play();
+            this.playedCues[name] = cue;
         }
 
         public bool IsPlaying(string name)
         {
-            return this.sounds.GetCue(name).IsPlaying;
+            Cue cue;
+            return (this.playedCues.TryGetValue(name, out cue) && cue.IsPlaying) || this.playingEffects.Any(e => e.Cue.Name == name && e.Cue.IsPlaying);
         }
         /// <summary>
         /// Plays a positional sound effect. This is a sound in the game world, 
@@ -354,7 +358,7 @@ namespace TheDefender2
                     }
                 }
             }
-            else if (!this.fadeTimer.IsRunning && currentMusic != null)
+            else if (this.goalOn && !this.fadeTimer.IsRunning && currentMusic != null)
             {
                 this.SoundVolume = SoundVolumeSetting;
                 this.MusicVolume = MusicVolumeSetting;

@@ -11,14 +11,19 @@ namespace TheDefender2.Tiles
             get => this.attachedTo;
             set
             {
+                if (this.attachedTo != null)
+                {
+                    this.attachedTo.AngleChanged -= this.ReAttach;
+                    this.attachedTo.PositionChanged -= this.ReAttach;
+                }
                 this.attachedTo = value;
                 if (this.AttachedTo != null)
                 {
                     this.attachedStartAngle = this.AttachedTo.Angle;
                     this.attachedAngle = HelpFunctions.Angle(this.Position, this.AttachedTo.Position) - MathHelper.Pi;
                     this.attachedDistance = Vector2.Distance(this.Position, this.AttachedTo.Position);
-                    this.AttachedTo.AngleChanged += (sender) => { this.ReAttach(); };
-                    this.AttachedTo.PositionChanged += (sender) => { this.ReAttach(); };
+                    this.AttachedTo.AngleChanged += this.ReAttach;
+                    this.AttachedTo.PositionChanged += this.ReAttach;
                 }
             }
         }
@@ -35,7 +40,7 @@ namespace TheDefender2.Tiles
         {
         }
 
-        private void ReAttach()
+        private void ReAttach(Tile sender)
         {
             this.Position = HelpFunctions.GetPosition(this.AttachedTo.Position, this.AttachedTo.Angle - this.attachedStartAngle + this.attachedAngle, this.attachedDistance);
         }

@@ -168,7 +168,7 @@ namespace TheDefender2
             // Determine the horizontal and vertical origins.
             this.origin = origin;
             originHorizontal = new Vector2((float)FrameWidth - origin.X, origin.Y);
-            originVertical = new Vector2(origin.X, (float)Texture.Height - origin.Y);
+            originVertical = new Vector2(origin.X, (float)FrameHeight - origin.Y);
 
             // Load the sourceRectangles from the sprite.
             sourceRectangles = new Rectangle[Columns * Rows];
@@ -226,7 +226,7 @@ namespace TheDefender2
                                     break;
 
                                 case SpriteEffects.FlipVertically:
-                                    textureData[effect, i, j] = color[i + (Texture.Height - 1 - j) * Texture.Width].A > 124;
+                                    textureData[effect, i, j] = color[i + (j + FrameHeight - 1 - (j % FrameHeight) * 2) * Texture.Width].A > 124;
                                     break;
 
                                 default:
@@ -313,6 +313,10 @@ namespace TheDefender2
                     }
                 }
             }
+
+            // An empty search area has no pixels to bound.
+            if (maxX < minX)
+                return new Rectangle(searchArea.X, searchArea.Y, 0, 0);
 
             // Calculate the bounding box.
             Rectangle BoundingBox = new Rectangle(minX,

@@ -90,7 +90,7 @@ namespace TheDefender2.Tiles
             {
                 var size = bonusFont.MeasureString(bonusText);
                 this.SpriteBatch.DrawString(bonusFont, bonusText,
-                    this.Position + new Vector2(75f - size.X / 2, 60) * this.Scale, new Color(170, 190, 0, Alpha),
+                    this.Position + new Vector2(75f - size.X / 2, 60) * this.Scale, new Color(170 / 255f, 190 / 255f, 0, Alpha),
                     0, Vector2.Zero,
                     this.Scale, SpriteEffects.None, Depth
                 );

@@ -79,6 +79,43 @@ namespace TheDefender2.Tests
         }
 
         [Fact]
+        public void AHitEnemyIsInvulnerableForAMomentItsKillCountsOnceAndCrowdsOfBulletsAndEnemiesCollide()
+        {
+            GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());
+            GameEngine engine = driver.Engine;
+            Enemy ghost = null;
+            Enemy[] crowd = null;
+            float lifeAfterTwoFireballs = 0;
+            int slain = 0;
+            driver.ToBattle().Do(() =>
+            {
+                ghost = new Ghost(driver.Battle, FirstPlayer(driver).Position + new Vector2(600, -300));
+                ghost.Life = 1000;
+                Fight.Fireball(engine, ghost, 10);
+                Fight.Fireball(engine, ghost, 10);
+            }).Until(() => ghost.Life < 1000).Wait(5).Do(() => lifeAfterTwoFireballs = ghost.Life)
+                // killed while it waits to destroy itself, the ghost counts once
+                .Wait(20).Do(() =>
+                {
+                    slain = engine.GetPlayerInfo(PlayerIndex.One).EnemiesSlain;
+                    ghost.RandomSelfdestruct(100);
+                    ghost.TakeDamage(1000);
+                }).Wait(110).Do(() => slain = engine.GetPlayerInfo(PlayerIndex.One).EnemiesSlain - slain)
+                // 130 fireballs far above 130 ghosts: every pair of them is tested for a collision
+                .Do(() =>
+                {
+                    crowd = Enumerable.Range(0, 130).Select(i => (Enemy)new Ghost(driver.Battle, new Vector2(300 + i * 15, 200))).ToArray();
+                    foreach (Enemy e in crowd)
+                        new Fireball(driver.Battle, e.Position - new Vector2(0, 1500), FirstPlayer(driver));
+                }).Wait(5);
+            driver.Run();
+
+            Assert.Equal(990, lifeAfterTwoFireballs);
+            Assert.Equal(1, slain);
+            Assert.All(crowd, e => Assert.False(e.IsDestroyed));
+        }
+
+        [Fact]
         public void BackPausesStartResumesAndHoldingBackLeavesTheBattle()
         {
             GameDriver driver = new GameDriver(GameDriver.NewSaveFolder());

@@ -125,10 +125,16 @@ namespace TheDefender2.Tests
                     .MoveCursor(0, () => at(audio == SoundSettings.Audios.Sound ? 0.9f : 0.05f))
                     .Do(() => driver.Set(0, GameDriver.A, false)).Wait(3);
             }
-            float sound = 0, music = 0;
+            float sound = 0, music = 0, soundOff = 1, musicOff = 1;
             driver.Do(() => { sound = engine.AudioPlayer.SoundVolumeSetting; music = engine.AudioPlayer.MusicVolumeSetting; })
+                // audio turned off fades out and stays off
+                .Do(() => engine.AudioPlayer.AudioEnabled(false)).Wait(150)
+                .Do(() => { soundOff = engine.AudioPlayer.SoundVolume; musicOff = engine.AudioPlayer.MusicVolume; })
                 .Press(0, GameDriver.Start).Until(() => engine.CurrentScene is BattleScene);
             driver.Run();
+
+            Assert.Equal(0f, soundOff);
+            Assert.Equal(0f, musicOff);
 
             Assert.InRange(sound, 0.7f, 1f);
             Assert.InRange(music, 0f, 0.2f);

@@ -31,6 +31,7 @@ namespace TheDefender2
             set
             { 
                 sprite = value;
+                FrameIndex = frameIndex;
                 UpdateBoundingInfo();
                 OnSpriteChange();
             }

@@ -190,7 +190,7 @@ namespace TheDefender2
                     {
                         foreach (GamePadInputs s in gamePadBindings[input])
                         {
-                            if (GetGamePadButtonState(gamePadStateLast[(int)index], gamePadStateSecondLast[(int)index], s) == ButtonState.Pressed)
+                            if (GetGamePadButtonState(gamePadState[(int)index], gamePadStateLast[(int)index], s) == ButtonState.Pressed)
                                 fulfill = true;
                         }
                     }

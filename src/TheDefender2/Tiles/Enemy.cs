@@ -611,6 +611,7 @@ namespace TheDefender2.Tiles
 					Blending = Color.Gray;
 				}
 
+				Invulnerable = true;
 				turnVulnerableTimer.Start(15);
 
 				if (life <= 0f)
@@ -633,7 +634,8 @@ namespace TheDefender2.Tiles
 
 				timer.Alarm += (sender) =>
 				{
-					Kill();
+					if (!IsDestroyed)
+						Kill();
 				};
 
 				timer.Start(1 + GameEngine.Random.Next(100));

@@ -135,7 +135,7 @@ namespace TheDefender2.Tiles
             if (Text != null)
             {
                 SpriteBatch.DrawString(
-                    font, Text, Position, Blending, 0, font.MeasureString(text) / 2 * Scale,
+                    font, Text, Position, Blending, 0, font.MeasureString(text) / 2,
                     Scale, SpriteEffects.None, Depth);
             }
             else if (number != -1337)

@@ -172,7 +172,7 @@ namespace TheDefender2
                 {
                     if ((c).Positioning == false)
                     {
-                        if (c.Position.X == pos.X && c.Position.Y - pos.Y < 500 && c != this)
+                        if (c.Position.X == pos.X && c.Position.Y > pos.Y && c.Position.Y - pos.Y < 500 && c != this)
                         {
                             castle = c;
                             break;

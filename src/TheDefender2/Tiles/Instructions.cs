@@ -113,7 +113,10 @@ namespace TheDefender2.Tiles
                         if (GameEngine.Input.Get(TheDefender2.Input.Cursor, InputState.Pressed, (PlayerIndex)count) ||
                             GameEngine.Input.Get(TheDefender2.Input.Join, InputState.Pressed, (PlayerIndex)count, true) ||
                             GameEngine.Input.Get(TheDefender2.Input.Back, InputState.Pressed, (PlayerIndex)count, true))
+                        {
                             Stage++;
+                            break;
+                        }
                     }
                 }
 

@@ -101,7 +101,7 @@ namespace TheDefender2.Tiles
 				Speed = 0;
 				Gravity = 0;
 				changeAngleSpeed = 0.1f;
-				if (bodyAngle == (float)Math.PI / 2)
+				if (bodyAngle == (float)(3f * Math.PI / 2))
 				{
 					changeAngle = false;
 				}

@@ -1863,7 +1863,7 @@ namespace TheDefender2.Tiles
             if (GameEngine.Players != 1)
             {
                 Color clr = Color.Lerp(Blending, Color.Black, 0.5f);
-                clr.A = (byte)((float)128 * (Alpha - abilityMenuAlpha));
+                clr.A = (byte)Math.Max(0f, (float)128 * (Alpha - abilityMenuAlpha));
 
                 SpriteFont nameFont = Game.Content.Load<SpriteFont>("Fonts/Name");
                 SpriteBatch.DrawString(nameFont, GameEngine.GetPlayerInfo(Index).Name, new Vector2(Position.X - nameFont.MeasureString(GameEngine.GetPlayerInfo(Index).Name).X / 2, Position.Y - 175), clr, 0, Vector2.Zero, 1, SpriteEffects.None, Depth);

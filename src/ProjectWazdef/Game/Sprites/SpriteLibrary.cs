@@ -667,7 +667,8 @@ namespace TheDefender2
 
 		public string GetPath(Sprite sprite)
 		{
-			string path = spritePaths[sprite];
+			string path;
+			spritePaths.TryGetValue(sprite, out path);
 			if (path == null) throw new IndexOutOfRangeException("Cannot find a the sprite you're looking for.");
 			return path;
 		}

@@ -427,10 +427,10 @@ namespace TheDefender2.Tiles
                         SpriteBatch.DrawString(effectFont, Effect, position + new Vector2(16, (Text != "" ? 210 : 75)) * shop.Scale - new Vector2(0, effectFont.MeasureString(Effect).Y) * shop.Scale * fontScaling, new Color(0, 0.1f, 0.1f, shop.Alpha), 0f, Vector2.One, shop.Scale * fontScaling, SpriteEffects.None, Scene.GetCursor(Owner.Index).Depth - 0.0000002f);
 
                     // ZAMEK
-                    if (GameEngine.GetPlayerInfo(Owner.Index).Achievements < AchievementsNeeded || ((RequiresCastle && !castleExists) || Title == "Health potion") && !IsWhite)
+                    if (GameEngine.GetPlayerInfo(Owner.Index).Achievements < AchievementsNeeded || ((RequiresCastle && !castleExists) || (Title == "Health potion" && (!Owner.Visible || Owner.Life == Owner.LifeMax))) && !IsWhite)
                     {
                         string text = "";
-                        if (RequiresCastle)
+                        if (RequiresCastle && !castleExists)
                         {
                             text = "Requires castle";
                         }

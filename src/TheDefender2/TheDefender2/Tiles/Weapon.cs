@@ -302,7 +302,7 @@ namespace TheDefender2.Tiles
 				float ox = Player.Position.X +
 					(float)Math.Cos(ang) * 20 -
 					(float)Math.Cos(ar) * 30 * (1 - ((int)Player.SpriteEffect * 2));
-				float oy = Player.Position.Y - 45 -
+				float oy = Player.Position.Y - 50 -
 					(float)Math.Sin(ang) * 20 +
 					(float)Math.Sin(ar) * 30;
 

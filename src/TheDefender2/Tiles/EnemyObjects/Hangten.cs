@@ -169,7 +169,7 @@ namespace TheDefender2.Tiles.EnemyObjects
                         if (Position.Y >= BattleScene.GROUND_LEVEL - 45)
                         {
                             diveStage = 0;
-                            MoveSpeed = moveSpeedStart;
+                            MoveSpeed = afterAttackImage == 3 ? 20 : moveSpeedStart;
                             AudioPlayer.PlaySound("Dong", this);
                             BattleScene.Shake = 35;
 

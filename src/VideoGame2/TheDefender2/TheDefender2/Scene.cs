@@ -19,7 +19,7 @@ namespace TheDefender2
 
         private Tuple<Tile, Tile>[] possibleCollisionPairs = new Tuple<Tile, Tile>[16384];
         private int possibleCollisionPairsSize;
-        private Tuple<Tile, Tile>[,] collisions = new Tuple<Tile, Tile>[COLLISION_CHUNKS, 512];
+        private Tuple<Tile, Tile>[,] collisions = new Tuple<Tile, Tile>[COLLISION_CHUNKS, 16384 / COLLISION_CHUNKS + 1];
         private Thread[] collisionThreads = new Thread[COLLISION_CHUNKS];
         private AutoResetEvent[] workEvents = new AutoResetEvent[COLLISION_CHUNKS];
         private AutoResetEvent[] workFinishedEvents = new AutoResetEvent[COLLISION_CHUNKS];
@@ -42,11 +42,16 @@ namespace TheDefender2
 
         protected override void Dispose(bool disposing)
         {
+            if (disposed)
+                return;
             disposed = true;
 
             for (int i = 0; i < COLLISION_CHUNKS; i++)
             {
                 workEvents[i].Set();
+                collisionThreads[i].Join();
+                workEvents[i].Dispose();
+                workFinishedEvents[i].Dispose();
             }
 
             base.Dispose(disposing);
@@ -63,6 +68,11 @@ namespace TheDefender2
                     {
                         foreach (Tile tileSecond in GetEntities(typeSecond))
                         {
+                            if (possibleCollisionPairsSize == possibleCollisionPairs.Length)
+                            {
+                                Array.Resize(ref possibleCollisionPairs, possibleCollisionPairs.Length * 2);
+                                collisions = new Tuple<Tile, Tile>[COLLISION_CHUNKS, possibleCollisionPairs.Length / COLLISION_CHUNKS + 1];
+                            }
                             possibleCollisionPairs[possibleCollisionPairsSize++] = new Tuple<Tile, Tile>(tileFirst, tileSecond);
                         }
                     }
@@ -390,7 +400,7 @@ namespace TheDefender2
         /// <param name="entity">The entity to remove.</param>
         public void Remove(Tile entity)
         {
-            if (components.Remove(entity))
+            if (components.Remove(entity) || toInitialize.Remove(entity))
             {
                 foreach (Type key in GameEngine.GetTypes(entity))
                 {

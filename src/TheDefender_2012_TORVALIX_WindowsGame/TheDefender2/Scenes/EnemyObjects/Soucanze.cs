@@ -15,7 +15,7 @@ namespace TheDefender2.Tiles.EnemyObjects
         private Player stalk;
 
         public Soucanze(TheDefender2.Scenes.BattleScene scene, Vector2 position)
-            : base(scene, position, Enemies.Hangten)
+            : base(scene, position, Enemies.Soucanze)
         {
             Sprite = SpriteLibrary.Get("Enemies/Soucanze");
             Position = new Vector2(Scene.Width / 2, 0);

@@ -29,6 +29,10 @@ namespace TheDefender2.Tiles
                 Alpha = Shop.Alpha;
                 Visible = true;
             }
+            else
+            {
+                Visible = false;
+            }
             base.Update(gameTime);
         }
     }

@@ -300,7 +300,7 @@ namespace TheDefender2.Tiles.PlaceableObjects
             if (Visible)
             {
                 SpriteBatch.Draw(Sprite.Texture, Position, clipping, Blending, Angle, Sprite.GetOrigin(SpriteEffect) - new Vector2(clipping.X, clipping.Y), Scale, SpriteEffect, Depth);
-                if (BattleScene.BuildingInfoVisible)
+                if (BattleScene.BuildingInfoVisible && DrawStandArea)
                 {
                     SpriteBatch.DrawRectangleFilled(UnitStandArea, new Color(0, 255, 0, 128), Depth * 0.1f);
                 }
