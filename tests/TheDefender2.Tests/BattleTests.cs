@@ -94,8 +94,8 @@ namespace TheDefender2.Tests
                 Fight.Fireball(engine, ghost, 10);
                 Fight.Fireball(engine, ghost, 10);
             }).Until(() => ghost.Life < 1000).Wait(5).Do(() => lifeAfterTwoFireballs = ghost.Life)
-                // killed while it waits to destroy itself, the ghost counts once
-                .Wait(20).Do(() =>
+                // once the fireballs are gone: killed while it waits to destroy itself, the ghost counts once
+                .Wait(110).Do(() =>
                 {
                     slain = engine.GetPlayerInfo(PlayerIndex.One).EnemiesSlain;
                     ghost.RandomSelfdestruct(100);
