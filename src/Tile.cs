@@ -148,7 +148,7 @@ namespace TheDefender2
             {
                 alpha = MathHelper.Clamp (value, 0, 1);
                 blending.A = (byte) (Alpha * 255);
-                OnBlendingChange();;
+                OnBlendingChange();
             }
         }
 
@@ -321,10 +321,7 @@ namespace TheDefender2
             DepthValue = 0;
             depthDifferenceNext -= 0.000001f;
             
-            float a = GetDepth(1);
-            float b = GetDepth(0);
-
-            if (a + depthDifferenceNext <= b)
+            if (GetDepth(1) + depthDifferenceNext <= GetDepth(0))
             {
                 depthDifferenceNext = 0;
             }
