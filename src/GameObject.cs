@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using TheDefender2.Scenes;
+using TheDefender2.Tiles.PlaceableObjects;
 
 namespace TheDefender2
 {
@@ -125,12 +126,12 @@ namespace TheDefender2
         {
         }
 
-        private TheDefender2.Tiles.PlaceableObjects.Castle castle;
+        private Castle castle;
         /// <summary>
         /// This property has a value only when CheckOnGround is called.
         /// This is the castle that is on the ground.
         /// </summary>
-        public TheDefender2.Tiles.PlaceableObjects.Castle Castle
+        public Castle Castle
         {
             get { return castle; }
             private set { castle = value; }
@@ -152,7 +153,7 @@ namespace TheDefender2
         /// <returns>Boolean value describing is the <see cref="GameObject"/> standing on ground.</returns>
         public bool CheckOnGround(Vector2 pos)
         {
-            castle = (TheDefender2.Tiles.PlaceableObjects.Castle)Scene.CollisionPoint (pos, typeof(TheDefender2.Tiles.PlaceableObjects.Castle), this);
+            castle = (Castle)Scene.CollisionPoint (pos, typeof(Castle), this);
             if (castle != null)
             if (castle.Positioning)
                 castle = null;
@@ -163,14 +164,14 @@ namespace TheDefender2
             if (castle != null)
                 castleDepth = castle.DepthValue;
 
-            if (this is TheDefender2.Tiles.PlaceableObjects.Castle) // find other castles
+            if (this is Castle) // find other castles
             {
                 castleDepth = DepthValue;
 
                 castle = null;
-                foreach (TheDefender2.Tiles.PlaceableObjects.Castle c in Scene.GetEntities(typeof(TheDefender2.Tiles.PlaceableObjects.Castle)))
+                foreach (Castle c in Scene.GetEntities(typeof(Castle)))
                 {
-                    if ((c).Positioning == false)
+                    if (c.Positioning == false)
                     {
                         if (c.Position.X == pos.X && c.Position.Y > pos.Y && c.Position.Y - pos.Y < 500 && c != this)
                         {
@@ -185,7 +186,7 @@ namespace TheDefender2
                     onCastle = true;
                 }
 
-                if (((TheDefender2.Tiles.PlaceableObjects.Castle)this).StandLevel > ((BattleScene)Scene).GROUND_LEVEL)
+                if (((Castle)this).StandLevel > ((BattleScene)Scene).GROUND_LEVEL)
                 {
                     onInvisibleCastle = true;
                 }
