@@ -24,7 +24,7 @@ namespace TheDefender2
         private AutoResetEvent[] workEvents = new AutoResetEvent[COLLISION_CHUNKS];
         private AutoResetEvent[] workFinishedEvents = new AutoResetEvent[COLLISION_CHUNKS];
         private volatile bool disposed = false;
-        private int[] affrinityIds = new int[] {1, 3, 4, 5};
+        private int[] affinityIds = new int[] {1, 3, 4, 5};
 
         private void InitializeCollisionHandler()
         {
@@ -108,7 +108,7 @@ namespace TheDefender2
         private void FindCollisions(int workerIndex)
         {
 #if XBOX
-            Thread.CurrentThread.SetProcessorAffinity(new int[] {affrinityIds[workerIndex]});
+            Thread.CurrentThread.SetProcessorAffinity(new int[] {affinityIds[workerIndex]});
 #endif
             workEvents[workerIndex].WaitOne();
             while (!disposed)
@@ -283,8 +283,8 @@ namespace TheDefender2
                     {
                         if (HelpFunctions.ContainsPoint(source, firstX, firstY))
                         {
-                            int secondX = (int)Math.Round((double) xPosInSecond.X);
-                            int secondY = (int)Math.Round((double) xPosInSecond.Y);
+                            int secondX = (int)Math.Round(xPosInSecond.X);
+                            int secondY = (int)Math.Round(xPosInSecond.Y);
 
                             if (HelpFunctions.ContainsPoint(sourceRectSecond, secondX, secondY) &&
                                 entity.Sprite.TextureData[(int)entity.SpriteEffect, secondX, secondY])
@@ -330,11 +330,9 @@ namespace TheDefender2
             Height = height;
 
             View = new View(this, new Rectangle(0, 0, GameEngine.DefaultView.Width, GameEngine.DefaultView.Height));
-            AudioPlayer audioPlayer = (AudioPlayer) Game.Services.GetService(typeof (AudioPlayer));
-            audioPlayer.View = View;
+            AudioPlayer.View = View;
 
-            var entityTypes = GameEngine.GetAllEntityTypes();
-            foreach (Type type in entityTypes)
+            foreach (Type type in GameEngine.GetAllEntityTypes())
             {
                 entities.Add(type, new List<Tile>());
             }
