@@ -157,8 +157,8 @@ namespace TheDefender2
             Columns = columns;
             Rows = rows;
             Frames = columns * rows;
-            FrameWidth = Texture.Width / (int)columns;
-            FrameHeight = Texture.Height / (int)rows;
+            FrameWidth = Texture.Width / columns;
+            FrameHeight = Texture.Height / rows;
 
             if (Texture.Width % columns != 0 || Texture.Height % rows != 0)
             {
@@ -167,8 +167,8 @@ namespace TheDefender2
 
             // Determine the horizontal and vertical origins.
             this.origin = origin;
-            originHorizontal = new Vector2((float)FrameWidth - origin.X, origin.Y);
-            originVertical = new Vector2(origin.X, (float)FrameHeight - origin.Y);
+            originHorizontal = new Vector2(FrameWidth - origin.X, origin.Y);
+            originVertical = new Vector2(origin.X, FrameHeight - origin.Y);
 
             // Load the sourceRectangles from the sprite.
             sourceRectangles = new Rectangle[Columns * Rows];
@@ -222,15 +222,15 @@ namespace TheDefender2
                             switch ((SpriteEffects)effect)
                             {
                                 case SpriteEffects.FlipHorizontally:
-                                    textureData[effect, i, j] = color[(i + FrameWidth - 1 - (i % FrameWidth) * 2) + j * Texture.Width].A > 124;
+                                    textureData[effect, i, j] = color[(i + FrameWidth - 1 - (i % FrameWidth) * 2) + j * Texture.Width].A > SpriteLibrary.ALPHA_THRESHOLD;
                                     break;
 
                                 case SpriteEffects.FlipVertically:
-                                    textureData[effect, i, j] = color[i + (j + FrameHeight - 1 - (j % FrameHeight) * 2) * Texture.Width].A > 124;
+                                    textureData[effect, i, j] = color[i + (j + FrameHeight - 1 - (j % FrameHeight) * 2) * Texture.Width].A > SpriteLibrary.ALPHA_THRESHOLD;
                                     break;
 
                                 default:
-                                    textureData[effect, i, j] = color[i + j * Texture.Width].A > 124;
+                                    textureData[effect, i, j] = color[i + j * Texture.Width].A > SpriteLibrary.ALPHA_THRESHOLD;
                                     break;
                             }
                         }
@@ -319,12 +319,10 @@ namespace TheDefender2
                 return new Rectangle(searchArea.X, searchArea.Y, 0, 0);
 
             // Calculate the bounding box.
-            Rectangle BoundingBox = new Rectangle(minX,
-                                                  minY,
-                                                  maxX - minX + 1, // +1 is offset
-                                                  maxY - minY + 1); // +1 is offset
-
-            return BoundingBox;
+            return new Rectangle(minX,
+                                 minY,
+                                 maxX - minX + 1, // +1 is offset
+                                 maxY - minY + 1); // +1 is offset
         }
 
         /// <summary>
