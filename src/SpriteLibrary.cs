@@ -90,10 +90,10 @@ namespace TheDefender2
 		/// <summary>
 		/// The processors we are trying to use
 		/// </summary>
-		private int[] affrinityIds = { 1, 3, 4, 5 };
+		private int[] affinityIds = { 1, 3, 4, 5 };
 
 		/// <summary>
-		/// A reference to the FloaterEngine game.
+		/// A reference to the game.
 		/// </summary>
 		private Game engine;
 
@@ -356,13 +356,13 @@ namespace TheDefender2
 		/// </summary>
 		private int GetNextToCheck()
 		{
-			int local;
+			int next;
 			lock (locker)
 			{
-				local = nextToCheck;
+				next = nextToCheck;
 				nextToCheck += 1;
 			}
-			return local;
+			return next;
 		}
 
 		/// <summary>
@@ -371,13 +371,13 @@ namespace TheDefender2
 		private void LoadSprites(int workerIndex)
 		{
 #if XBOX
-			Thread.CurrentThread.SetProcessorAffinity(new[] { affrinityIds[workerIndex] });
+			Thread.CurrentThread.SetProcessorAffinity(new[] { affinityIds[workerIndex] });
 #endif
 
-			int local;
-			while ((local = GetNextToCheck()) < toLoad.Count)
+			int next;
+			while ((next = GetNextToCheck()) < toLoad.Count)
 			{
-				AddSprite(toLoad[local]);
+				AddSprite(toLoad[next]);
 			}
 			workFinishedEvents[workerIndex].Set();
 			lock(locker)
@@ -453,8 +453,8 @@ namespace TheDefender2
 			}
 
 			// Get the collision rectangle based on the pixel data in the texture and whether or not
-			Rectangle collisionArea;
 			// we are using the natural area or a specified area.
+			Rectangle collisionArea;
 			if (info.BoundingBoxArea == Sprite.MINIMAL_BOUNDING_BOX)
 			{
 				collisionArea = Sprite.GetMinimalBoundingBox(texture2D,
