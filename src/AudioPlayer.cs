@@ -85,11 +85,11 @@ namespace TheDefender2
             public Tile Entity;
             public AudioEmitter Emitter;
 
-            public Effect(Cue c, Tile e, AudioEmitter a)
+            public Effect(Cue cue, Tile entity, AudioEmitter emitter)
             {
-                Cue = c;
-                Entity = e;
-                Emitter = a;
+                Cue = cue;
+                Entity = entity;
+                Emitter = emitter;
             }
         }
 
@@ -201,15 +201,15 @@ namespace TheDefender2
         public void PlaySound(string name, Tile entity, float volume)
         {
             this.GetCategory("Default").SetVolume(volume * SoundVolumeSetting);
-            Cue c = sounds.GetCue(name);
+            Cue cue = sounds.GetCue(name);
             AudioEmitter emitter = new AudioEmitter();
 
-            Effect effect = new Effect(c, entity, emitter);
+            Effect effect = new Effect(cue, entity, emitter);
             playingEffects.Add(effect);
             UpdateEffect(effect);
 
-            c.Apply3D(audioListener, emitter);
-            c.Play();
+            cue.Apply3D(audioListener, emitter);
+            cue.Play();
         }
 
         /// <summary>
