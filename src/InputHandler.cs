@@ -55,7 +55,7 @@ namespace TheDefender2
 
         private Game engine;
         // Whether input should be blocked.
-        private bool Blocking;
+        private bool blocking;
 
         // Gamepad input button mappings.
         Dictionary<Input, List<GamePadInputs>> gamePadBindings = new Dictionary<Input, List<GamePadInputs>>();
@@ -139,7 +139,7 @@ namespace TheDefender2
             }
 
             consumedInput.Clear();
-            Blocking = false;
+            blocking = false;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace TheDefender2
         /// <param name="consumeInput">If true, input will be consumed.</param>
         public bool Get(Input input, InputState inputState, PlayerIndex index, bool consumeInput)
         {
-            return engine.IsActive && !Blocking && input != Input.None && FulfillsCriteria(input, inputState, index, consumeInput);
+            return engine.IsActive && !blocking && input != Input.None && FulfillsCriteria(input, inputState, index, consumeInput);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace TheDefender2
         /// </summary>
         public void ConsumeAll()
         {
-            Blocking = true;
+            blocking = true;
         }
 
         /// <summary>
