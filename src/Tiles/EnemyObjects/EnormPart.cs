@@ -32,7 +32,7 @@ namespace TheDefender2.Tiles.EnemyObjects
             }
             set
             {
-                followPart = (Enemy)value;
+                followPart = value;
             }
         }
         public EnormPart FollowerPart
@@ -43,7 +43,7 @@ namespace TheDefender2.Tiles.EnemyObjects
             }
             set
             {
-                followerPart = (EnormPart)value;
+                followerPart = value;
             }
         }
         private bool spawnPoison = true;
@@ -55,7 +55,7 @@ namespace TheDefender2.Tiles.EnemyObjects
             }
             set
             {
-                spawnPoison = (bool)value;
+                spawnPoison = value;
             }
         }
 
@@ -68,11 +68,11 @@ namespace TheDefender2.Tiles.EnemyObjects
         {
             Sprite = SpriteLibrary.Get("Enemies/Enorm");
 
-            Life = (float)(250 + GameEngine.Random.Next(250)) / GameEngine.GetDifficultyFactor(GameEngine.Difficulty);
+            Life = (250 + GameEngine.Random.Next(250)) / GameEngine.GetDifficultyFactor(GameEngine.Difficulty);
             moveTowardTarget = false;
             AttackPossible = false;
-            Damage = (float)(10);
-            CooldownTime = (int)(45);
+            Damage = 10;
+            CooldownTime = 45;
             StopMoveWhenAttacked = false;
             PushbackPossible = false;
             MovementImages = 3;
