@@ -135,9 +135,9 @@ namespace TheDefender2.Tiles.EnemyObjects
                             Direction = 0.6f;
                         }
                     }
-                    else if (Direction < (float)Math.PI * (float)2 - 0.6f)
+                    else if (Direction < (float)Math.PI * 2 - 0.6f)
                     {
-                        Direction = (float)Math.PI * (float)2 - 0.6f;
+                        Direction = (float)Math.PI * 2 - 0.6f;
                     }
 
                     if (difference < 300f)
@@ -145,9 +145,9 @@ namespace TheDefender2.Tiles.EnemyObjects
                         Direction += 0.1f - (float)GameEngine.Random.NextDouble() * 0.2f;
                     }
 
-                    if (Direction < 0.25f || Direction > (float)Math.PI * (float)2 - 0.25f)
+                    if (Direction < 0.25f || Direction > (float)Math.PI * 2 - 0.25f)
                     {
-                        Direction = 0.25f - (float)GameEngine.Random.Next(2) * 0.5f;
+                        Direction = 0.25f - GameEngine.Random.Next(2) * 0.5f;
                     }
 
                     Speed = (14f - Life / LifeMax * 2f + (float)GameEngine.Random.NextDouble() * 3f + difference / 125f) * 1.5f;
