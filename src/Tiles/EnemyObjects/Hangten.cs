@@ -146,19 +146,19 @@ namespace TheDefender2.Tiles.EnemyObjects
                 switch (diveStage)
                 { 
                     case 1:
-                        bool dive = false;
+                        bool armsMoving = false;
                         for (int i = 0; i < 2; i++)
                         {
                             float gotoAngle = MathHelper.PiOver2+(MathHelper.PiOver2-0.1f)*(1-i*2);
                             armAngleGoto[i] = gotoAngle;
                             armSpeed[i] = ARM_SPEED_START;
                             if (Math.Abs(arms[i].Angle - gotoAngle) > ARM_SPEED_START)
-                                dive = true;
+                                armsMoving = true;
                         }
 
                         gotoPosition = new Vector2(Position.X, 0);
 
-                        if (!dive)
+                        if (!armsMoving)
                             diveStage = 2;
 
                         break;
