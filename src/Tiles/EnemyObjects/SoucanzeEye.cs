@@ -94,8 +94,8 @@ namespace TheDefender2.Tiles.EnemyObjects
 
             if (!Creator.IsDestroyed)
             {
-                float factor = (float)Math.PI / 2 - (Creator.Angle + this.eyeAngle);   
-                Position = Creator.Position + new Vector2((float)Math.Cos(factor) * this.eyeDistance, -(float)Math.Sin(factor) * this.eyeDistance);
+                float angle = (float)Math.PI / 2 - (Creator.Angle + this.eyeAngle);   
+                Position = Creator.Position + new Vector2((float)Math.Cos(angle) * this.eyeDistance, -(float)Math.Sin(angle) * this.eyeDistance);
                 Angle = HelpFunctions.Angle(Position, Creator.Position) + (float)Math.PI / 2 + this.extraAngle;
                 Alpha = creator.Alpha;
             }
