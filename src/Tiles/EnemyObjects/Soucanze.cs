@@ -37,14 +37,14 @@ namespace TheDefender2.Tiles.EnemyObjects
                 eyes[i].DepthValue = DepthValue - 1;
             }
             {
-                int eyes_j = 0;
-                eyes[eyes_j++].Position += new Vector2(5, 84);
-                eyes[eyes_j++].Position += new Vector2(-35, 75);
-                eyes[eyes_j++].Position += new Vector2(-70, 45);
-                eyes[eyes_j++].Position += new Vector2(-75, -10);
-                eyes[eyes_j++].Position += new Vector2(-65, -68);
-                eyes[eyes_j++].Position += new Vector2(-5, -85);
-                eyes[eyes_j++].Position += new Vector2(25, -80);
+                int eyeIndex = 0;
+                eyes[eyeIndex++].Position += new Vector2(5, 84);
+                eyes[eyeIndex++].Position += new Vector2(-35, 75);
+                eyes[eyeIndex++].Position += new Vector2(-70, 45);
+                eyes[eyeIndex++].Position += new Vector2(-75, -10);
+                eyes[eyeIndex++].Position += new Vector2(-65, -68);
+                eyes[eyeIndex++].Position += new Vector2(-5, -85);
+                eyes[eyeIndex++].Position += new Vector2(25, -80);
             }
             for (int i = 7; i < 14; i++)
             {
