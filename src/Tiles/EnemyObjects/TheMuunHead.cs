@@ -80,14 +80,14 @@ namespace TheDefender2.Tiles.EnemyObjects
                         aGhost.FadeTo(1, 0.1f);
                         aGhost.SnapImageAngle = false;
 
-                        Timer a = new Timer(aGhost);
+                        Timer snapTimer = new Timer(aGhost);
 
-                        a.Alarm += delegate(Timer theTimer)
+                        snapTimer.Alarm += delegate(Timer theTimer)
                         {
                             aGhost.SnapImageAngle = true;
                         };
 
-                        a.Start(100);
+                        snapTimer.Start(100);
                     }
 
                     AudioPlayer.PlaySound("GetReady");
@@ -103,9 +103,7 @@ namespace TheDefender2.Tiles.EnemyObjects
 
             if (GameEngine.Difficulty == Difficulties.Normal || GameEngine.Difficulty == Difficulties.Hard)
             {
-                IEnumerable<Tile> enemy = Scene.GetEntities(typeof(Enemy));
-
-                foreach (Enemy e in enemy)
+                foreach (Enemy e in Scene.GetEntities(typeof(Enemy)))
                 {
                     e.RandomSelfdestruct(100);
                 }
@@ -165,9 +163,9 @@ namespace TheDefender2.Tiles.EnemyObjects
         {
             base.TakeDamage(damage);
 
-            foreach (TheMuunHand r in Scene.GetEntities(typeof(TheMuunHand)))
+            foreach (TheMuunHand hand in Scene.GetEntities(typeof(TheMuunHand)))
             {
-                r.DropGrabbed();
+                hand.DropGrabbed();
             }
         }
 
