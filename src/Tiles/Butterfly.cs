@@ -68,44 +68,44 @@ namespace TheDefender2.Tiles
             switch (scene.GameEngine.GetPlayerInfo(player.Index).ButterfliesKilled)
             {
                 case 10:
-                    ButterflyLord a1 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a1.DangerFactor = 1;
-                    a1.Name = "Butterfly protector";
+                    ButterflyLord protector = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    protector.DangerFactor = 1;
+                    protector.Name = "Butterfly protector";
                     break;
                 case 15:
-                    ButterflyLord a2 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a2.DangerFactor = 1.5f;
-                    a2.Name = "Butterfly elite";
+                    ButterflyLord elite = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    elite.DangerFactor = 1.5f;
+                    elite.Name = "Butterfly elite";
                     break;
                 case 20:
-                    ButterflyLord a3 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a3.DangerFactor = 2f;
-                    a3.Name = "Butterfly royal";
+                    ButterflyLord royal = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    royal.DangerFactor = 2f;
+                    royal.Name = "Butterfly royal";
                     break;
                 case 25:
-                    ButterflyLord a4 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a4.DangerFactor = 3f;
-                    a4.Name = "Butterfly queen";
+                    ButterflyLord queen = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    queen.DangerFactor = 3f;
+                    queen.Name = "Butterfly queen";
                     break;
                 case 30:
-                    ButterflyLord a5 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a5.DangerFactor = 4f;
-                    a5.Name = "Butterfly last defender";
+                    ButterflyLord lastDefender = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    lastDefender.DangerFactor = 4f;
+                    lastDefender.Name = "Butterfly last defender";
                     break;
                 case 50:
-                    ButterflyLord a11 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a11.DangerFactor = 6f;
-                    a11.Name = "Butterfly GOD";
+                    ButterflyLord god = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    god.DangerFactor = 6f;
+                    god.Name = "Butterfly GOD";
                     break;
                 case 100:
-                    ButterflyLord a6 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a6.DangerFactor = 10;
-                    a6.Name = "Butterfly WTF";
+                    ButterflyLord wtf = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    wtf.DangerFactor = 10;
+                    wtf.Name = "Butterfly WTF";
                     break;
                 case 1337:
-                    ButterflyLord a7 = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
-                    a7.DangerFactor = 30;
-                    a7.Name = "1337";
+                    ButterflyLord leet = new ButterflyLord(scene, new Vector2(-50, scene.GROUND_LEVEL - 140));
+                    leet.DangerFactor = 30;
+                    leet.Name = "1337";
                     break;
             }
         }
