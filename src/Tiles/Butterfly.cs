@@ -26,7 +26,7 @@ namespace TheDefender2.Tiles
             this.Angle = this.Direction - MathHelper.PiOver2;
 
             if (this.Direction > MathHelper.Pi)
-                this.SpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
+                this.SpriteEffect = SpriteEffects.FlipHorizontally;
         }
 
         public override void Update(GameTime gameTime)
