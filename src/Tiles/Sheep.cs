@@ -62,16 +62,16 @@ namespace TheDefender2.Tiles
                     for (int i = 0; i < 4; i++)
                     {
                         Timer timer;
-                        Enemy obj = new EnemyObjects.Stiggy(BattleScene, Position);
-                        obj.Direction = (float)GameEngine.Random.NextDouble() * MathHelper.Pi - MathHelper.PiOver2;
-                        obj.Speed = 15;
-                        obj.AttackPossible = false;
-                        obj.Invulnerable = true;
-                        timer = new Timer(obj);
+                        Enemy stiggy = new EnemyObjects.Stiggy(BattleScene, Position);
+                        stiggy.Direction = (float)GameEngine.Random.NextDouble() * MathHelper.Pi - MathHelper.PiOver2;
+                        stiggy.Speed = 15;
+                        stiggy.AttackPossible = false;
+                        stiggy.Invulnerable = true;
+                        timer = new Timer(stiggy);
                         timer.Alarm += delegate(Timer sender)
                         {
-                            obj.AttackPossible = true;
-                            obj.Invulnerable = false;
+                            stiggy.AttackPossible = true;
+                            stiggy.Invulnerable = false;
                         };
                         timer.Start(25);
                     }
