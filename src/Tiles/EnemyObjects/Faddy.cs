@@ -29,10 +29,10 @@ namespace TheDefender2.Tiles.EnemyObjects
         {
             Sprite = SpriteLibrary.Get("Enemies/Faddy");
 
-            Life = (float)(75.0f);
+            Life = 75.0f;
             MoveSpeed = 4.0f;
-            Damage = (float)(5);
-            Weight = (float)(150);
+            Damage = 5;
+            Weight = 150;
             UnitDamageFactor = 0.65f;
             StopMoveWhenAttacked = false;
         }
