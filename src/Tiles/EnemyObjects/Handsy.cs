@@ -70,7 +70,7 @@ namespace TheDefender2.Tiles.EnemyObjects
 
 			// Change angle sometimes :3
 			if (GameEngine.Random.Next(5) < 1)
-				GotoAngle = 2.3561945f - (float)GameEngine.Random.NextDouble() * 1.5707964f;
+				GotoAngle = 2.3561945f - (float)GameEngine.Random.NextDouble() * MathHelper.PiOver2;
 
 			// Change direction sometimes :33
 			if (GameEngine.Random.Next(30) < 1)
