@@ -65,7 +65,7 @@ namespace TheDefender2.Tiles.EnemyObjects
 			Tile closeBullet = Scene.Nearest(Position, typeof(Bullet));
 
 			bool teleport = closeBullet != null && BoundingBox.Intersects(closeBullet.BoundingBox) && GameEngine.Random.Next(10) == 0;
-			if (teleport && ((Bullet)closeBullet) is Weapon)
+			if (teleport && closeBullet is Weapon)
 			{
 				if (((Weapon)closeBullet).Player.Attacking || !((Weapon)closeBullet).Attached)
 				{
