@@ -83,9 +83,9 @@ namespace TheDefender2.Tiles.EnemyObjects
             if (stickToPlayer == null)
             {
                 stickToPlayer = player;
-                Vector2 direction = stickToPlayer.Position - new Vector2(0, 50);
-                stickOffset = Vector2.Distance(Position, direction);
-                stickOffsetAngle = HelpFunctions.Angle(Position, direction);
+                Vector2 playerCenter = stickToPlayer.Position - new Vector2(0, 50);
+                stickOffset = Vector2.Distance(Position, playerCenter);
+                stickOffsetAngle = HelpFunctions.Angle(Position, playerCenter);
                 if (player.SpriteEffect == SpriteEffects.FlipHorizontally)
                 {
                     stickOffsetAngle *= -1;
