@@ -37,10 +37,10 @@ namespace TheDefender2.Tiles.EnemyObjects
             {
                 if (BattleScene.GetEntities(typeof(Player)).Count > 0)
                 {
-                    Player testTarget = (Player)BattleScene.GetEntities(
+                    Player randomPlayer = (Player)BattleScene.GetEntities(
                         typeof(Player))[GameEngine.Random.Next(
                         BattleScene.GetEntities(typeof(Player)).Count)];
-                    Position = new Vector2(testTarget.Position.X - 300f + GameEngine.Random.Next(600), Position.Y);
+                    Position = new Vector2(randomPlayer.Position.X - 300f + GameEngine.Random.Next(600), Position.Y);
                 }
             }
 
