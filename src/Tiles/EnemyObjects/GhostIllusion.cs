@@ -26,8 +26,8 @@ namespace TheDefender2.Tiles.EnemyObjects
         {
             base.Update(gameTime);
 
-            Tile other = Scene.Nearest(Position, typeof(Player));
-            if (other == null || Vector2.Distance(Position, other.Position - new Vector2(0, 50)) < DissapearDistance)
+            Tile player = Scene.Nearest(Position, typeof(Player));
+            if (player == null || Vector2.Distance(Position, player.Position - new Vector2(0, 50)) < DissapearDistance)
             {
                 Alpha -= 0.1f;
                 if (Alpha <= 0)
