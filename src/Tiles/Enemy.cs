@@ -17,7 +17,7 @@ namespace TheDefender2.Tiles
 		private bool invulnerable = true;
 		private int cooldownTime = 30;
 		protected float lastHitDamage;
-		private Bullet lastHitObject;
+		private Bullet lastHitBullet;
 		private float damage = 1f;
 		private bool variableSize = true;
 		private bool pushbackPossible = true;
@@ -100,11 +100,11 @@ namespace TheDefender2.Tiles
 		{
 			get
 			{
-				return lastHitObject;
+				return lastHitBullet;
 			}
 			set
 			{
-				lastHitObject = value;
+				lastHitBullet = value;
 			}
 		}
 		public bool Invulnerable
@@ -679,17 +679,17 @@ namespace TheDefender2.Tiles
 			#endregion
 
 			#region update statistics
-			if (lastHitObject != null)
+			if (lastHitBullet != null)
 			{
 				if (CountsAsKill)
 				{
-					GameEngine.GetPlayerInfo(lastHitObject.Player.Index).EnemiesSlain++;
-					lastHitObject.Player.KillingStreak++;
+					GameEngine.GetPlayerInfo(lastHitBullet.Player.Index).EnemiesSlain++;
+					lastHitBullet.Player.KillingStreak++;
 				}
 
-				if (this is Spiteling && lastHitObject is Weapon)
+				if (this is Spiteling && lastHitBullet is Weapon)
 				{
-					GameEngine.GetPlayerInfo(lastHitObject.Player.Index).ProjectilesParried++;
+					GameEngine.GetPlayerInfo(lastHitBullet.Player.Index).ProjectilesParried++;
 				}
 			}
 			#endregion
