@@ -251,7 +251,7 @@ namespace TheDefender2.Tiles
 				moveSpeed = value;
 
 				//bosses are controlled precisely
-				if (!(this is Tiles.EnemyObjects.Boss))
+				if (!(this is Boss))
 				{
 					moveSpeed *= .75f + ((float)GameEngine.Random.NextDouble() * .5f);
 				}
@@ -668,11 +668,11 @@ namespace TheDefender2.Tiles
 				{
 					if (dropConstantMoney)
 					{
-						new Tiles.Money(BattleScene, BoundingBox.Center.ToVector2(), worth);
+						new Money(BattleScene, BoundingBox.Center.ToVector2(), worth);
 					}
 					else
 					{
-						new Tiles.Money(BattleScene, BoundingBox.Center.ToVector2(), (worth / 2f) + ((float)GameEngine.Random.NextDouble() * (worth / 2f)));
+						new Money(BattleScene, BoundingBox.Center.ToVector2(), (worth / 2f) + ((float)GameEngine.Random.NextDouble() * (worth / 2f)));
 					}
 				}
 			}
