@@ -434,8 +434,8 @@ namespace TheDefender2.Tiles
 					gotoDirectionRad = gotoAngle;
 				}
 
-				Position += new Vector2((float)Math.Cos((double)(MathHelper.PiOver2 - gotoDirectionRad)) * moveSpeed
-					, -(float)Math.Sin((double)(MathHelper.PiOver2 - gotoDirectionRad)) * moveSpeed);
+				Position += new Vector2((float)Math.Cos(MathHelper.PiOver2 - gotoDirectionRad) * moveSpeed
+					, -(float)Math.Sin(MathHelper.PiOver2 - gotoDirectionRad) * moveSpeed);
 			}
 
 			if (cannotCrossGround)
