@@ -570,8 +570,8 @@ namespace TheDefender2.Tiles
 
 					if (Move && moveTowardTarget && updateGotoPoint)
 					{
-						float diff = HelpFunctions.ToZeroToTwoPiFormat(gotoDirectionRad);
-						float randomAngleOffset = (float)(1d - (GameEngine.Random.NextDouble() * .5d)) * MathHelper.PiOver2 * (diff > MathHelper.Pi ? -1 : 1);
+						float moveDirection = HelpFunctions.ToZeroToTwoPiFormat(gotoDirectionRad);
+						float randomAngleOffset = (float)(1d - (GameEngine.Random.NextDouble() * .5d)) * MathHelper.PiOver2 * (moveDirection > MathHelper.Pi ? -1 : 1);
 
 						gotoPosition = HelpFunctions.GetPosition(Position, randomAngleOffset, 1000);
 						gotoAngle = HelpFunctions.Angle(Position, gotoPosition);
