@@ -10,7 +10,7 @@ namespace TheDefender2.Tiles
             Gravity = 0.75f;
         }
 
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void Update(GameTime gameTime)
         {
             Alpha -= 0.05f;
 
