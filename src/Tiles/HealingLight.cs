@@ -58,7 +58,7 @@ namespace TheDefender2.Tiles
             Creator = creator;
             Sprite = SpriteLibrary.Get("HealingLight");
             fadeTimer = new Timer(this, this);
-            fadeTimer.Start(HEALING_SECONDS * 30);
+            fadeTimer.Start(HEALING_SECONDS * GameEngine.FRAME_RATE);
             Alpha = 0f;
         }
 
@@ -111,7 +111,7 @@ namespace TheDefender2.Tiles
         /// <param name="player">The player who collides with the healing light.</param>
         public void Collide(Player player)
         {
-            if (time % 30 == 0 && !fade)
+            if (time % GameEngine.FRAME_RATE == 0 && !fade)
             {
                 player.Heal(HEAL_PER_SECOND);
                 player.LifeBarAlpha = 2f;
