@@ -113,7 +113,7 @@ namespace TheDefender2.Tiles
                 this.UpdateGotoPosition();
                 if (this.Position != this.gotoPosition)
                 {
-                    gotoSpeed = 15;
+                    gotoSpeed = Cursor.SPEED;
                     if (xJump > 1)
                     {
                         float speed = Math.Min(this.gotoSpeed, Math.Abs(this.Position.X - this.gotoPosition.X));
