@@ -168,12 +168,12 @@ namespace TheDefender2.Tiles
 
                         this.AudioPlayer.PlaySound("PositionFinish");
 
-                        Timer t = new Timer(this);
-                        t.Alarm += (sender) =>
+                        Timer leaveTimer = new Timer(this);
+                        leaveTimer.Alarm += (sender) =>
                         {
                             this.BattleScene.LeaveBuildingMode(this.Owner);
                         };
-                        t.Start(10);
+                        leaveTimer.Start(10);
 
                         this.BattleScene.BuildingInfoVisible = false;
                         this.BattleScene.SetBuildingInstructionsVisible(this.Owner, false);
