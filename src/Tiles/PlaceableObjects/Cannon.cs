@@ -11,7 +11,7 @@ namespace TheDefender2.Tiles.PlaceableObjects
     {
         private Sprite boltSprite;
         private Vector2 boltPosition;
-        private int bowDraw;
+        private int boltOffset;
         private bool boltFire;
         private float holderDepth;
 
@@ -48,11 +48,11 @@ namespace TheDefender2.Tiles.PlaceableObjects
 
             base.Update(gameTime);
 
-            boltPosition = Position + new Vector2((float)Math.Cos(MathHelper.PiOver2 - aimAngle) * bowDraw, -(float)Math.Sin(MathHelper.PiOver2 - aimAngle) * bowDraw);
+            boltPosition = Position + new Vector2((float)Math.Cos(MathHelper.PiOver2 - aimAngle) * boltOffset, -(float)Math.Sin(MathHelper.PiOver2 - aimAngle) * boltOffset);
 
             if (boltFire)
             {
-                bowDraw = 0;
+                boltOffset = 0;
 
                 CannonBolt bolt = new CannonBolt(BattleScene, boltPosition, Owner);
                 bolt.Speed = 45;
@@ -64,11 +64,11 @@ namespace TheDefender2.Tiles.PlaceableObjects
                 cooldown = cooldownTime;
                 boltFire = false;
             }
-            else if ((aimLocked && target != null && !target.IsDestroyed && cooldown == 0) || bowDraw > 0)
+            else if ((aimLocked && target != null && !target.IsDestroyed && cooldown == 0) || boltOffset > 0)
             {
-                bowDraw += 45;
+                boltOffset += 45;
 
-                if (bowDraw >= 150)
+                if (boltOffset >= 150)
                 {
                     boltFire = true;
                 }
@@ -89,7 +89,7 @@ namespace TheDefender2.Tiles.PlaceableObjects
 
         public override void Draw(GameTime gameTime)
         {
-            if (bowDraw > 0)
+            if (boltOffset > 0)
             {
                 SpriteBatch.Draw(boltSprite.Texture, boltPosition, boltSprite.GetSourceRectangle(0), Blending, aimAngle, boltSprite.GetOrigin(SpriteEffect), Scale, SpriteEffects.None, Depth + 0.000001f);
             }
