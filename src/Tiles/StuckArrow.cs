@@ -17,7 +17,7 @@ namespace TheDefender2.Tiles
 
         int stuckStartYScale;
 
-        float theAngle;
+        float flipAngleCorrection;
 
         #endregion
 
@@ -44,7 +44,7 @@ namespace TheDefender2.Tiles
 
             stuckStartYScale = 1 - (int)stuckTo.SpriteEffect;
 
-            theAngle = (HelpFunctions.Angle(Position, stuckTarget.Position) - stuckTargetStartAngle - MathHelper.PiOver2) * 2;
+            flipAngleCorrection = (HelpFunctions.Angle(Position, stuckTarget.Position) - stuckTargetStartAngle - MathHelper.PiOver2) * 2;
 
             DepthValue = stuckTarget.DepthValue - 1;
         }
@@ -61,7 +61,7 @@ namespace TheDefender2.Tiles
                 float angle = MathHelper.PiOver2 + (stuckTargetStartAngle - stuckTarget.Angle - stuckTargetAngleDifference);
                 if (1 - (int)stuckTarget.SpriteEffect != stuckStartYScale)
                 {
-                    angle += theAngle;
+                    angle += flipAngleCorrection;
                 }
                 Position = new Vector2(stuckTarget.Position.X + (float)Math.Cos(angle) * stuckOffset,
                     stuckTarget.Position.Y - (float)Math.Sin(angle) * stuckOffset);
