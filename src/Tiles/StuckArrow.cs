@@ -15,7 +15,7 @@ namespace TheDefender2.Tiles
         float stuckStartAngle;
         float stuckTargetStartAngle;
 
-        int stuckStartYScale;
+        int stuckStartFacing;
 
         float flipAngleCorrection;
 
@@ -42,7 +42,7 @@ namespace TheDefender2.Tiles
             stuckStartAngle = Angle;
             stuckTargetStartAngle = stuckTo.Angle;
 
-            stuckStartYScale = 1 - (int)stuckTo.SpriteEffect;
+            stuckStartFacing = 1 - (int)stuckTo.SpriteEffect;
 
             flipAngleCorrection = (HelpFunctions.Angle(Position, stuckTarget.Position) - stuckTargetStartAngle - MathHelper.PiOver2) * 2;
 
@@ -59,14 +59,14 @@ namespace TheDefender2.Tiles
             {
                 Gravity = 0f;
                 float angle = MathHelper.PiOver2 + (stuckTargetStartAngle - stuckTarget.Angle - stuckTargetAngleDifference);
-                if (1 - (int)stuckTarget.SpriteEffect != stuckStartYScale)
+                if (1 - (int)stuckTarget.SpriteEffect != stuckStartFacing)
                 {
                     angle += flipAngleCorrection;
                 }
                 Position = new Vector2(stuckTarget.Position.X + (float)Math.Cos(angle) * stuckOffset,
                     stuckTarget.Position.Y - (float)Math.Sin(angle) * stuckOffset);
                 Angle = stuckTarget.Angle - stuckTargetStartAngle + stuckStartAngle;
-                if (1 - (int)stuckTarget.SpriteEffect != stuckStartYScale)
+                if (1 - (int)stuckTarget.SpriteEffect != stuckStartFacing)
                 {
                     Angle = stuckTarget.Angle + stuckTargetStartAngle + MathHelper.Pi - stuckStartAngle;
                 }
