@@ -103,7 +103,7 @@ namespace TheDefender2.Tiles
 					shake -= 0.005f;
 
 				if (Math.Abs(Angle - gotoAngle) < 0.001)
-					gotoAngle = (float)HelpFunctions.ToZeroToTwoPiFormat(Shake * Math.Sign(gotoAngle - Math.PI));
+					gotoAngle = HelpFunctions.ToZeroToTwoPiFormat(Shake * Math.Sign(gotoAngle - Math.PI));
 				else
 				{
 					Angle = HelpFunctions.PointAngleTowardsAngle(Angle, gotoAngle, 0.1f);
