@@ -243,17 +243,17 @@ namespace TheDefender2.Tiles.PlaceableObjects
         /// <returns>True if position possible, false otherwise.</returns>
         protected override bool PositionPossible()
         {
-            bool ret = CheckOnGround() && Position.Y > 400 && Position.Y < BattleScene.GROUND_LEVEL + 160 && Position.X <= 2750 && Position.X > 250;
+            bool possible = CheckOnGround() && Position.Y > 400 && Position.Y < BattleScene.GROUND_LEVEL + 160 && Position.X <= 2750 && Position.X > 250;
 
             foreach (Castle c in Scene.GetEntities(typeof(Castle)))
             {
                 if (Math.Abs(c.Position.X - Position.X) == 150f  && c.Position.Y == Position.Y)
                 {
-                    ret = false;
+                    possible = false;
                 }
                 if(c.Position.X == Position.X && c.Position.Y == Position.Y && c != this)
                 {
-                    ret = false;
+                    possible = false;
                     DepthValue -= 1;
                 }
             }
@@ -262,10 +262,10 @@ namespace TheDefender2.Tiles.PlaceableObjects
                 (int)(Position.Y - Sprite.GetOrigin(SpriteEffect).Y + Sprite.GetBoundingBox(FrameIndex).Bottom), clipping.Width, Sprite.GetBoundingBox(FrameIndex).Height), typeof(Stair));
             if (s!=null && DepthValue <= s.DepthValue)
             {
-                ret = false;
+                possible = false;
             }
 
-            return ret;
+            return possible;
         }
 
         /// <summary>
