@@ -17,7 +17,7 @@ namespace TheDefender2.Tiles
         /// <summary>
         /// Font which is used to display the amount of waves.
         /// </summary>
-        private SpriteFont text;
+        private SpriteFont font;
 
         /// <summary>
         /// The scene to which this wave counter belongs to.
@@ -36,7 +36,7 @@ namespace TheDefender2.Tiles
             : base(scene, Vector2.Zero)
         {
             BattleScene = scene;
-            text = Game.Content.Load<SpriteFont>(@"Fonts/CurrentWave");
+            font = Game.Content.Load<SpriteFont>(@"Fonts/CurrentWave");
             Scale = new Vector2(0.5f);
             Alpha = 0f;
             Sprite = SpriteLibrary.Get("CurrentWave");
@@ -69,8 +69,8 @@ namespace TheDefender2.Tiles
         /// <param name="gameTime">Tiem passed since the last call of the draw method.</param>
         public override void Draw(GameTime gameTime)
         {
-            string word = "Wave: " + (BattleScene.Wave + 1);
-            SpriteBatch.DrawString(text, word, Position + (new Vector2(150f, 60f) - text.MeasureString(word) / 2f) * Scale,
+            string text = "Wave: " + (BattleScene.Wave + 1);
+            SpriteBatch.DrawString(font, text, Position + (new Vector2(150f, 60f) - font.MeasureString(text) / 2f) * Scale,
                 HelpFunctions.ChangeAlpha(Color.Black, Alpha), 0f, Vector2.Zero, Scale, SpriteEffects.None, Depth - 0.0000001f);
             base.Draw(gameTime);
         }
