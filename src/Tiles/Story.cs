@@ -67,7 +67,7 @@ namespace TheDefender2.Tiles
         /// <summary>
         /// All the allowed positions for displaying a story message.
         /// </summary>
-        private Vector2[] positons = { new Vector2(2200, 1000),
+        private Vector2[] positions = { new Vector2(2200, 1000),
                                                            new Vector2(2300, 1500),
                                                            new Vector2(2300, 1750),
                                                            new Vector2(700, 900),
