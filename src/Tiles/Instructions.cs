@@ -108,11 +108,11 @@ namespace TheDefender2.Tiles
             {
                 if (!nextStageTimer.IsRunning || (nextStageTimer.AlarmTime - nextStageTimer.AlarmTimeLeft) > 10)
                 {
-                    for (int count = 0; count < 4; count++)
+                    for (int player = 0; player < 4; player++)
                     {
-                        if (GameEngine.Input.Get(TheDefender2.Input.Cursor, InputState.Pressed, (PlayerIndex)count) ||
-                            GameEngine.Input.Get(TheDefender2.Input.Join, InputState.Pressed, (PlayerIndex)count, true) ||
-                            GameEngine.Input.Get(TheDefender2.Input.Back, InputState.Pressed, (PlayerIndex)count, true))
+                        if (GameEngine.Input.Get(Input.Cursor, InputState.Pressed, (PlayerIndex)player) ||
+                            GameEngine.Input.Get(Input.Join, InputState.Pressed, (PlayerIndex)player, true) ||
+                            GameEngine.Input.Get(Input.Back, InputState.Pressed, (PlayerIndex)player, true))
                         {
                             Stage++;
                             break;
