@@ -65,7 +65,7 @@ namespace TheDefender2.Tiles
         {
             this.Blending = this.StartBlending;
 
-            if (HelpFunctions.ContainsPoint(this.BoundingBox, this.Scene.GetCursor(this.Owner.Index).Position) && ((GameComponent)this.Scene.GetCursor(this.Owner.Index)).Enabled && this.Scene.GetCursor(this.Owner.Index).Visible)
+            if (HelpFunctions.ContainsPoint(this.BoundingBox, this.Scene.GetCursor(this.Owner.Index).Position) && this.Scene.GetCursor(this.Owner.Index).Enabled && this.Scene.GetCursor(this.Owner.Index).Visible)
             {
                 this.Blending = Color.White;
 
