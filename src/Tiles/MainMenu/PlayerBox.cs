@@ -105,7 +105,7 @@ namespace TheDefender2.Tiles.MainMenu
         {
             string drawText = Text == "" ? GameEngine.GetPlayerInfo(Owner).Name : Text;
             Vector2 size = font.MeasureString(drawText);
-            float scaleFactor = (float)Math.Min(1, 400 / size.X);
+            float scaleFactor = Math.Min(1, 400 / size.X);
 
             SpriteBatch.DrawString(font, drawText, Position + (new Vector2(75, 100) - new Vector2(0, size.Y) / 2 * scaleFactor) * Scale, Color.Black, 0, Vector2.Zero, Scale * scaleFactor, SpriteEffects.None, Depth - 0.000001f);
 
