@@ -362,9 +362,7 @@ namespace TheDefender2.Tiles
 
             if (Owner.Strength < StrengthRequirement || Owner.Agility < AgilityRequirement || Owner.Intelligence < IntelligenceRequirement)
             {
-                Vector2 position = Position;
-
-                SpriteBatch.Draw(requirementsNotMetSprite.Texture, position, requirementsNotMetSprite.GetSourceRectangle(0), Shop.Blending, 0f, requirementsNotMetSprite.GetOrigin(SpriteEffects.None), Shop.Scale * 0.5f, SpriteEffects.None, Depth - 0.0000001f);
+                SpriteBatch.Draw(requirementsNotMetSprite.Texture, Position, requirementsNotMetSprite.GetSourceRectangle(0), Shop.Blending, 0f, requirementsNotMetSprite.GetOrigin(SpriteEffects.None), Shop.Scale * 0.5f, SpriteEffects.None, Depth - 0.0000001f);
             }
 
             if (UseAlpha == 0.5f)
