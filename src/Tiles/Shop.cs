@@ -881,10 +881,10 @@ namespace TheDefender2.Tiles
                 SpriteBatch.DrawRectangleFilled(Area, new Color(0f, 0f, 0f, Alpha), Depth + 1e-06f);
                 DrawText(nameFont, 150, 35, GameEngine.GetPlayerInfo(Owner.Index).Name);
                 string description = "The peasant";
-                int maxUsed = Scene.GetEntities(typeof(Placeable)).Where((Tile x) => (x as Placeable).Owner == Owner).Count();
-                maxUsed -= Scene.GetEntities(typeof(Stair)).Count / 2;
+                int buildingCount = Scene.GetEntities(typeof(Placeable)).Where((Tile x) => (x as Placeable).Owner == Owner).Count();
+                buildingCount -= Scene.GetEntities(typeof(Stair)).Count / 2;
                 int itemLevel = Owner.WeaponImage + Owner.HeadImage + Owner.ArmImage + Owner.BodyImage + Owner.FeetImage;
-                if (itemLevel > 25 || maxUsed > 100 || Owner.Strength >= 100 || Owner.Agility >= 100 || Owner.Intelligence >= 100)
+                if (itemLevel > 25 || buildingCount > 100 || Owner.Strength >= 100 || Owner.Agility >= 100 || Owner.Intelligence >= 100)
                     description = "The cheater";
                 else if (Owner.Strength >= 25 || Owner.Agility >= 25 || Owner.Intelligence >= 25)
                     description = "The imbalanced";
@@ -898,9 +898,9 @@ namespace TheDefender2.Tiles
                     description = "The archmage";
                 else if (Owner.Intelligence >= 18)
                     description = "The wizard";
-                else if (maxUsed >= 15)
+                else if (buildingCount >= 15)
                     description = "The duke";
-                else if (maxUsed >= 10)
+                else if (buildingCount >= 10)
                     description = "The erector";
                 else if (itemLevel >= 15)
                     description = "The hoarder";
@@ -918,7 +918,7 @@ namespace TheDefender2.Tiles
                     description = "The barbarian";
                 else if (Owner.Intelligence >= 15)
                     description = "The mage";
-                else if (maxUsed >= 5)
+                else if (buildingCount >= 5)
                     description = "The builder";
                 else if (itemLevel >= 8)
                     description = "The collector";
@@ -930,7 +930,7 @@ namespace TheDefender2.Tiles
                     description = "The brute";
                 else if (Owner.Intelligence >= 12)
                     description = "The apprentice";
-                else if (maxUsed >= 2)
+                else if (buildingCount >= 2)
                     description = "The handyman";
                 else if (itemLevel >= 2)
                     description = "The armed";
