@@ -64,7 +64,7 @@ namespace TheDefender2.Tiles
 
         private float MeleeSpeedChange()
         {
-            return Math.Max(0, weapon.Weight * 0.5f - Strength * 1.5f + 15) / Player.MAX_FALL_SPEED;
+            return Math.Max(0, weapon.Weight * 0.5f - Strength * 1.5f + 15) / 50;
         }
 
         public float WeightSpeedDecrease()
@@ -766,7 +766,7 @@ namespace TheDefender2.Tiles
 
                 for (int t = 0; t < damage; t++)
                 {
-                    Particle particle = BattleScene.CreateParticle(new Vector2(Position.X, Position.Y - Player.MAX_FALL_SPEED), ParticleTypes.Blood);
+                    Particle particle = BattleScene.CreateParticle(new Vector2(Position.X, Position.Y - 50), ParticleTypes.Blood);
                     particle.Speed = damage;
                 }
 
@@ -789,7 +789,7 @@ namespace TheDefender2.Tiles
 
                     for (int t = 0; t < 25; t++)
                     {
-                        Particle particle = BattleScene.CreateParticle(new Vector2(Position.X, Position.Y - Player.MAX_FALL_SPEED), ParticleTypes.Blood);
+                        Particle particle = BattleScene.CreateParticle(new Vector2(Position.X, Position.Y - 50), ParticleTypes.Blood);
                         particle.Speed = 10;
                     }
 
@@ -1144,7 +1144,7 @@ namespace TheDefender2.Tiles
             DepthValue = (int)Math.Min(BattleScene.GROUND_LEVEL + 60 - (int)Position.Y + 100, Math.Max(DepthValue, BattleScene.GROUND_LEVEL + 60 - (int)Position.Y));
             Friction = weight / 1000;
 
-            if (HideBars || (LifeBarAlpha > 0 && Life > MAX_FALL_SPEED && !fadeLifeBarTimer.IsRunning))
+            if (HideBars || (LifeBarAlpha > 0 && Life > 50 && !fadeLifeBarTimer.IsRunning))
             {
                 LifeBarAlpha -= 0.025f;
             }
@@ -1262,7 +1262,7 @@ namespace TheDefender2.Tiles
                     }
                 }
 
-                if (acceleration < speed * 0.75f) { acceleration += speed / MAX_FALL_SPEED; }
+                if (acceleration < speed * 0.75f) { acceleration += speed / 50; }
 
                 bodyAngle = -acceleration * 0.05f;
                 moveSpeedX = speed + acceleration;
@@ -1343,7 +1343,7 @@ namespace TheDefender2.Tiles
 
                         attacking = true;
 
-                        if (weaponCharge >= Player.MAX_FALL_SPEED)
+                        if (weaponCharge >= 50)
                         {
                             AudioPlayer.PlaySound("SwingLoaded", this);
                         }
@@ -1599,13 +1599,13 @@ namespace TheDefender2.Tiles
                     case Abilities.SummonBrightlings:
                         AudioPlayer.PlaySound("BrightlingSummon", this);
                         int amount = (int)Math.Round(5 * SpellDamageFactor);
-                        perception += Player.MAX_FALL_SPEED;
+                        perception += 50;
 
                         for (int t = 0; t < amount; t++)
                         {
                             Brightling brightling = new Brightling(BattleScene, Position + new Vector2(-200 + GameEngine.Random.Next(200), -200 + GameEngine.Random.Next(200)), this);
                             brightling.ExistTime = 700 + GameEngine.Random.Next(200);
-                            brightling.PerceptionValue = (Player.MAX_FALL_SPEED / amount);
+                            brightling.PerceptionValue = (50f / amount);
                             brightling.LightStrength *= SpellDamageFactor;
 
                             if (GameEngine.Players > 1) { brightling.Blending = Color.Lerp(Color.White, GameEngine.GetColor(Index), 0.5f); }
@@ -1880,7 +1880,7 @@ namespace TheDefender2.Tiles
             SpriteBatch.Draw(legSprite.Texture, new Vector2(Position.X + 5 * effect, Position.Y - 40), legSprite.GetSourceRectangle(feetImage), Blending, legAngle * effect * legAngleSecondMultiplier, legSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 0.0000004f);
             SpriteBatch.Draw(bodySprite.Texture, new Vector2(Position.X, Position.Y - 45), bodySprite.GetSourceRectangle(bodyImage), Blending, bodyAngle * effect, bodySprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 0.0000005f);
             SpriteBatch.Draw(capeSprite.Texture, new Vector2(Position.X, Position.Y - 45), capeSprite.GetSourceRectangle(headImage), Blending, bodyAngle * effect, capeSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 0.0000006f);
-            SpriteBatch.Draw(armSprite.Texture, new Vector2(Position.X + (float)Math.Cos(rotation) * 20, Position.Y - Player.MAX_FALL_SPEED - (float)Math.Sin(rotation) * 20), armSprite.GetSourceRectangle(armImage), Blending, -armAngle * effect, armSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 0.0000009f);
+            SpriteBatch.Draw(armSprite.Texture, new Vector2(Position.X + (float)Math.Cos(rotation) * 20, Position.Y - 50 - (float)Math.Sin(rotation) * 20), armSprite.GetSourceRectangle(armImage), Blending, -armAngle * effect, armSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 0.0000009f);
 
             DrawAbility(Ability, new Vector2(Position.X, Position.Y - 190), 1.25f, abilityMenuAlpha * Alpha, Depth - 0.000001f);
         }
