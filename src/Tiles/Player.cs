@@ -312,7 +312,7 @@ namespace TheDefender2.Tiles
                     aim -= MathHelper.Pi * 2;
                 }
 
-                aim = (float)Math.Max(-AIMING_RANGE, Math.Min(Player.AIMING_RANGE, aim));
+                aim = Math.Max(-AIMING_RANGE, Math.Min(Player.AIMING_RANGE, aim));
             }
         }
 
@@ -624,7 +624,7 @@ namespace TheDefender2.Tiles
 
                 if (value >= 1)
                 {
-                    this.fadeAbilitiesTimer.Start((int)50);
+                    this.fadeAbilitiesTimer.Start(50);
                 }
             }
         }
@@ -745,7 +745,7 @@ namespace TheDefender2.Tiles
 
                 Life -= temp;
 
-                ShakeValue = (float)Math.Min(1, Math.Max(0, ShakeValue + temp / 5));
+                ShakeValue = Math.Min(1, Math.Max(0, ShakeValue + temp / 5));
                 if ((int)temp > 0) { Floating floating = BattleScene.CreateFloating(Position - new Vector2(0, 120)); floating.SetNumber((int)temp); floating.Blending = Color.Red; }
 
                 Tanked += damage;
@@ -899,7 +899,7 @@ namespace TheDefender2.Tiles
 
                 if (value >= 1)
                 {
-                    this.fadeLifeBarTimer.Start((int)50);
+                    this.fadeLifeBarTimer.Start(50);
                 }
             }
         }
@@ -916,7 +916,7 @@ namespace TheDefender2.Tiles
 
                 if (value >= 1)
                 {
-                    this.fadeManaBarTimer.Start((int)50);
+                    this.fadeManaBarTimer.Start(50);
                 }
             }
         }
@@ -1094,7 +1094,7 @@ namespace TheDefender2.Tiles
         {
             if (shakeValue > 0)
             {
-                shakeValue = System.Math.Max(0, shakeValue - 0.05f);
+                shakeValue = Math.Max(0, shakeValue - 0.05f);
 
                 UpdateRumble();
             }
@@ -1141,7 +1141,7 @@ namespace TheDefender2.Tiles
                 cooldown = Math.Max(0, cooldown - 1);
             }
 
-            DepthValue = (int)Math.Min(BattleScene.GROUND_LEVEL + 60 - (int)Position.Y + 100, Math.Max(DepthValue, BattleScene.GROUND_LEVEL + 60 - (int)Position.Y));
+            DepthValue = Math.Min(BattleScene.GROUND_LEVEL + 60 - (int)Position.Y + 100, Math.Max(DepthValue, BattleScene.GROUND_LEVEL + 60 - (int)Position.Y));
             Friction = weight / 1000;
 
             if (HideBars || (LifeBarAlpha > 0 && Life > 50 && !fadeLifeBarTimer.IsRunning))
@@ -1830,7 +1830,7 @@ namespace TheDefender2.Tiles
             }
             else if (timer == lifeBlinkingTimer)
             {
-                if (life < (int)25)
+                if (life < 25)
                 {
                     lifeBlink = !lifeBlink;
                 }
