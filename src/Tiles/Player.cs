@@ -741,12 +741,12 @@ namespace TheDefender2.Tiles
         {
             if (Enabled && Visible)
             {
-                float temp = damage * (1 - DamageReduction);
+                float reducedDamage = damage * (1 - DamageReduction);
 
-                Life -= temp;
+                Life -= reducedDamage;
 
-                ShakeValue = Math.Min(1, Math.Max(0, ShakeValue + temp / 5));
-                if ((int)temp > 0) { Floating floating = BattleScene.CreateFloating(Position - new Vector2(0, 120)); floating.SetNumber((int)temp); floating.Blending = Color.Red; }
+                ShakeValue = Math.Min(1, Math.Max(0, ShakeValue + reducedDamage / 5));
+                if ((int)reducedDamage > 0) { Floating floating = BattleScene.CreateFloating(Position - new Vector2(0, 120)); floating.SetNumber((int)reducedDamage); floating.Blending = Color.Red; }
 
                 Tanked += damage;
 
@@ -1862,11 +1862,11 @@ namespace TheDefender2.Tiles
         {
             if (GameEngine.Players != 1)
             {
-                Color clr = Color.Lerp(Blending, Color.Black, 0.5f);
-                clr.A = (byte)Math.Max(0f, (float)128 * (Alpha - abilityMenuAlpha));
+                Color nameColor = Color.Lerp(Blending, Color.Black, 0.5f);
+                nameColor.A = (byte)Math.Max(0f, 128f * (Alpha - abilityMenuAlpha));
 
                 SpriteFont nameFont = Game.Content.Load<SpriteFont>("Fonts/Name");
-                SpriteBatch.DrawString(nameFont, GameEngine.GetPlayerInfo(Index).Name, new Vector2(Position.X - nameFont.MeasureString(GameEngine.GetPlayerInfo(Index).Name).X / 2, Position.Y - 175), clr, 0, Vector2.Zero, 1, SpriteEffects.None, Depth);
+                SpriteBatch.DrawString(nameFont, GameEngine.GetPlayerInfo(Index).Name, new Vector2(Position.X - nameFont.MeasureString(GameEngine.GetPlayerInfo(Index).Name).X / 2, Position.Y - 175), nameColor, 0, Vector2.Zero, 1, SpriteEffects.None, Depth);
             }
 
             int effect = 1 - (int)SpriteEffect * 2;
