@@ -278,7 +278,7 @@ namespace TheDefender2.Tiles
 			if (Attack)
 			{
 				blurAngle[blurPointer] = Angle;
-				blurAlpha[blurPointer] = (float)Math.Min((Player.WeaponSpeed - 0.1f) * 5, 1);
+				blurAlpha[blurPointer] = Math.Min((Player.WeaponSpeed - 0.1f) * 5, 1);
 
 				blurPointer = ++blurPointer % BLUR_FADE_TIME;
 			}
@@ -288,7 +288,7 @@ namespace TheDefender2.Tiles
 
 			if (Player != null && !Player.IsDestroyed)
 			{
-				Pushback = (float)Math.Max(0, 5 + Damage / 2 - weight / 10);
+				Pushback = Math.Max(0, 5 + Damage / 2 - weight / 10);
 
 				// I can attack if my owner is attacking and I'm not out of his sword sheath
 				Attack = Player.Attacking || !Attached;
@@ -331,7 +331,7 @@ namespace TheDefender2.Tiles
 						}
 						else if (slamChange == 2)
 						{
-							if (Player.ArmAngle < (float)(Math.PI / 4))
+							if (Player.ArmAngle < MathHelper.PiOver4)
 								Player.ArmAngle += 0.35f;
 							else
 								slamChange = 3;
@@ -401,9 +401,9 @@ namespace TheDefender2.Tiles
 						if (Vector2.Distance(Position, gotoLocation) <= -flyingSpeed)
 						{
 							Position = gotoLocation;
-							float a = Math.Abs(Player.ArmAngle * (1 - ((int)Player.SpriteEffect * 2)) - Angle) % (float)(Math.PI * 2);
-							if (a <= -flyingSpeed * 2.5 ||
-								(Math.Abs(a - Math.PI) <= -flyingSpeed * 2.5 && Math.Abs(a - Math.PI) >= flyingSpeed * 2.5))
+							float angleDifference = Math.Abs(Player.ArmAngle * (1 - ((int)Player.SpriteEffect * 2)) - Angle) % MathHelper.TwoPi;
+							if (angleDifference <= -flyingSpeed * 2.5 ||
+								(Math.Abs(angleDifference - Math.PI) <= -flyingSpeed * 2.5 && Math.Abs(angleDifference - Math.PI) >= flyingSpeed * 2.5))
 							{
 								attached = true;
 								Player.AbilityInUse = false;
@@ -422,8 +422,7 @@ namespace TheDefender2.Tiles
 						ClearHitList();
 
 					// Update wandering sword angle (I drew this myself, so I know why it's like this)
-					float ya = flyingSpeed * 0.04f * spinningMultiplier;
-					Angle -= ya;
+					Angle -= flyingSpeed * 0.04f * spinningMultiplier;
 				}
 
 				// Update extra angle
