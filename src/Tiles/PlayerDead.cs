@@ -110,7 +110,7 @@ namespace TheDefender2.Tiles
 			if (changeAngle)
 			{
 				bodyAngle = HelpFunctions.PointAngleTowardsAngle(bodyAngle, (float)(3f * Math.PI / 2), changeAngleSpeed);
-				armAngle = HelpFunctions.PointAngleTowardsAngle(armAngle, (float)(Math.PI / 2), changeAngleSpeed);
+				armAngle = HelpFunctions.PointAngleTowardsAngle(armAngle, MathHelper.PiOver2, changeAngleSpeed);
 				legAngle = HelpFunctions.PointAngleTowardsAngle(legAngle, 0, changeAngleSpeed);
 			}
 
@@ -127,7 +127,7 @@ namespace TheDefender2.Tiles
 		{
 			int direction = 1 - (int)SpriteEffect * 2;
 
-			float newArmAngle = (float)(Math.PI / 2) + (bodyAngle * -direction);
+			float newArmAngle = MathHelper.PiOver2 + (bodyAngle * -direction);
 			SpriteBatch.Draw(capeBackgroundSprite.Texture, new Vector2(Position.X, Position.Y - 45), capeBackgroundSprite.GetSourceRectangle(headImage), Blending, bodyAngle * direction, capeBackgroundSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 1e-07f);
 			SpriteBatch.Draw(armSprite.Texture, new Vector2(Position.X - 3 * direction + (float)Math.Cos(newArmAngle) * 30, Position.Y - 45 - (float)Math.Sin(newArmAngle) * 30), armSprite.GetSourceRectangle(armImage), Blending, (-armAngle + 0.175f) * direction, armSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 2e-07f);
 			SpriteBatch.Draw(legSprite.Texture, new Vector2(Position.X - 5 * direction, Position.Y - 45), legSprite.GetSourceRectangle(feetImage), Blending, bodyAngle * direction + legAngle * direction, legSprite.GetOrigin(SpriteEffect), Vector2.One, SpriteEffect, Depth - 3e-07f);
