@@ -26,8 +26,8 @@ namespace TheDefender2.Tiles
         private Sprite abilityImages;
         private Sprite abilityTextBackground;
         private Sprite bar;
-        private SpriteFont name;
-        private SpriteFont money;
+        private SpriteFont nameFont;
+        private SpriteFont moneyFont;
         private SpriteFont abilityTextFont;
 
         private float barMaxLength;
@@ -41,8 +41,8 @@ namespace TheDefender2.Tiles
             abilityTextBackground = SpriteLibrary.Get("AbilityTextBackground");
             bar = SpriteLibrary.Get("TopBar");
 
-            name = Game.Content.Load<SpriteFont>("Fonts/NameTag");
-            money = Game.Content.Load<SpriteFont>("Fonts/NameTagMoney");
+            nameFont = Game.Content.Load<SpriteFont>("Fonts/NameTag");
+            moneyFont = Game.Content.Load<SpriteFont>("Fonts/NameTagMoney");
             abilityTextFont = Game.Content.Load<SpriteFont>("Fonts/AbilityName");
 
             Sprite = SpriteLibrary.Get("NameTag");
@@ -96,13 +96,13 @@ namespace TheDefender2.Tiles
             else
                 SpriteBatch.DrawRectangleFilled(new Rectangle((int)(Position.X + 49f * Scale.X), (int)(Position.Y + 51 * Scale.Y), (int)(abilityManaCost * manaBarLength), (int)(23f * Scale.Y)), HelpFunctions.ChangeAlpha(Color.Red, 0.25f), Depth + 0.0000003f);
 
-            Vector2 nameMeasure = name.MeasureString(GameEngine.GetPlayerInfo(Owner.Index).Name);
+            Vector2 nameMeasure = nameFont.MeasureString(GameEngine.GetPlayerInfo(Owner.Index).Name);
 
-            SpriteBatch.DrawString(name, GameEngine.GetPlayerInfo(Owner.Index).Name, Position + new Vector2(90f, 10f) * Scale, Color.Black, 0f, nameMeasure / 2, Math.Min(110f / nameMeasure.X, 30f / nameMeasure.Y) * Scale, SpriteEffects.None, Depth - 0.0000001f);
+            SpriteBatch.DrawString(nameFont, GameEngine.GetPlayerInfo(Owner.Index).Name, Position + new Vector2(90f, 10f) * Scale, Color.Black, 0f, nameMeasure / 2, Math.Min(110f / nameMeasure.X, 30f / nameMeasure.Y) * Scale, SpriteEffects.None, Depth - 0.0000001f);
 
-            nameMeasure = money.MeasureString("$" + Owner.Money);
+            nameMeasure = moneyFont.MeasureString("$" + Owner.Money);
 
-            SpriteBatch.DrawString(money, ("$" + Owner.Money), Position + new Vector2(211f, 11f) * Scale, Color.Black, 0f, nameMeasure / 2, Math.Min(62f / nameMeasure.X, 30f / nameMeasure.Y) * Scale, SpriteEffects.None, Depth - 0.0000001f);
+            SpriteBatch.DrawString(moneyFont, ("$" + Owner.Money), Position + new Vector2(211f, 11f) * Scale, Color.Black, 0f, nameMeasure / 2, Math.Min(62f / nameMeasure.X, 30f / nameMeasure.Y) * Scale, SpriteEffects.None, Depth - 0.0000001f);
 
             float abilityGuiChangeTimespan = 1f;
 
