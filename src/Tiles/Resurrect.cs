@@ -6,7 +6,7 @@ namespace TheDefender2.Tiles
     public class ResurrectLight : BrightnessObject
     {
         private float light;
-        private bool lightChange;
+        private bool fadingOut;
 
         private Player follow;
         public Player Follow
@@ -28,7 +28,7 @@ namespace TheDefender2.Tiles
 
         public override void Update(GameTime gameTime)
         {
-            if (!lightChange)
+            if (!fadingOut)
             {
                 light += 7.5f / 1000;
             }
@@ -39,7 +39,7 @@ namespace TheDefender2.Tiles
 
             if (light >= 1)
             {
-                lightChange = true;
+                fadingOut = true;
             }
             if (light < 0)
             {
