@@ -82,24 +82,24 @@ namespace TheDefender2
 			set { manaUsed = value; }
 		}
 
-		private bool touchedTheMoon;
+		private bool struckTheMoon;
 		/// <summary>
 		/// Did this player touch the moon?... he. he.
 		/// </summary>
 		public bool StruckTheMoon
 		{
-			get { return touchedTheMoon; }
-			set { touchedTheMoon = value; }
+			get { return struckTheMoon; }
+			set { struckTheMoon = value; }
 		}
 
-		private int alliesRevived;
+		private int projectilesParried;
 		/// <summary>
 		/// The amount of projectiles this player has parried.
 		/// </summary>
 		public int ProjectilesParried
 		{
-			get { return alliesRevived; }
-			set { alliesRevived = value; }
+			get { return projectilesParried; }
+			set { projectilesParried = value; }
 		}
 
 		private int enemiesSlain;
