@@ -11,6 +11,7 @@ using System.Reflection;
 using TheDefender2.Tiles.EnemyObjects;
 using TheDefender2.Scenes;
 using System.Xml.Serialization;
+using TheDefender2.GameData;
 
 namespace TheDefender2
 {
@@ -442,9 +443,9 @@ namespace TheDefender2
                     }
                 }
                 if (i % 10 == 4)
-                    totMoney += 500;
+                    totMoney += Balance.INITIAL_SURVIVAL_BONUS;
             }
-            totMoney *= 0.85f - startState * 0f;
+            totMoney *= Balance.INITIAL_START_MONEY_PERCENT - startState * Balance.START_MONEY_PERCENT_DECREASE_PER_TENTH_WAVE;
             return (int)(totMoney);
 
         }
@@ -718,9 +719,9 @@ namespace TheDefender2
             switch (difficulty)
             {
                 case Difficulties.Hard:
-                    return 1.25f;
+                    return Balance.DIFFICULT_MULTIPLIER_HARD;
                 case Difficulties.Impossible:
-                    return 1.5f;
+                    return Balance.DIFFICULT_MULTIPLIER_IMPOSSIBLE;
             }
             return 1f;
         }
