@@ -257,7 +257,7 @@ namespace TheDefender2
         #endregion
             #region Abilities
         public const int ABILITIES_COUNT = 13;
-        private AbilityData[] abilities = new AbilityData[13];
+        private AbilityData[] abilities = new AbilityData[ABILITIES_COUNT];
         #endregion
         #endregion
         #region Constructor
@@ -901,8 +901,7 @@ namespace TheDefender2
             {
                 Wave w = new Wave();
                 w.EnemyCount = new int[16];
-                int count = c;
-                switch (count)
+                switch (c)
                 {
                     case 0:
                         // First 10 waves
