@@ -315,9 +315,9 @@ namespace TheDefender2
             return collisionPairs.Keys;
         }
 
-        public List<Type> GetTypes(DrawableGameComponent co)
+        public List<Type> GetTypes(DrawableGameComponent component)
         {
-            return objectTypesSubTypes[co.GetType()];
+            return objectTypesSubTypes[component.GetType()];
         }
 
         public List<Type> GetAllEntityTypes()
@@ -388,11 +388,11 @@ namespace TheDefender2
             {
                 List<Type> types = new List<Type>();
                 types.Add(type);
-                foreach (Type type1 in entityTypes)
+                foreach (Type baseType in entityTypes)
                 {
-                    if (type.IsSubclassOf(type1))
+                    if (type.IsSubclassOf(baseType))
                     {
-                        types.Add(type1);
+                        types.Add(baseType);
                     }
                 }
                 objectTypesSubTypes.Add(type, types);
@@ -745,8 +745,8 @@ namespace TheDefender2
             {
                 paused = value;
                 backValue = 6.5f;
-                foreach (PlayerInfo i in allPlayers.Values)
-                    i.UpdateAchievements();
+                foreach (PlayerInfo player in allPlayers.Values)
+                    player.UpdateAchievements();
                 if(CurrentScene != null)
                 {
                     CurrentScene.Enabled = !Paused;
