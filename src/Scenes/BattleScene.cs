@@ -396,13 +396,13 @@ namespace TheDefender2.Scenes
                             border.Position = new Vector2(buildingViews[i].X, buildingViews[i].Y);
                             border.Scale = new Vector2((float)buildingViews[i].Height / border.Sprite.FrameWidth, border.Scale.Y);
                             border.SpriteEffect = SpriteEffects.FlipVertically;
-                            border.Angle = (float)Math.PI / 2;
+                            border.Angle = MathHelper.PiOver2;
                             break;
                         case 1:
                             border.Position = new Vector2(
                                 buildingViews[i].X + buildingViews[i].Width, buildingViews[i].Y);
                             border.Scale = new Vector2((float)buildingViews[i].Height / border.Sprite.FrameWidth, border.Scale.Y);
-                            border.Angle = (float)Math.PI / 2;
+                            border.Angle = MathHelper.PiOver2;
                             break;
                         case 2:
                             border.Position = new Vector2(buildingViews[i].X, buildingViews[i].Y);
