@@ -501,11 +501,11 @@ namespace TheDefender2.Scenes
                 maxY += (View.Height - View.SafeArea.Height) / 2 / View.Zoom;
 
                 Rectangle howItShouldLook = HelpFunctions.Intersection(new Rectangle((int)minX, (int)minY, (int)(maxX - minX), (int)(maxY - minY)), new Rectangle(0, 0, Width, Height));
-                howItShouldLook.Width = (int)Math.Max(howItShouldLook.Width, 1024);
-                howItShouldLook.Height = (int)Math.Max(howItShouldLook.Height, 768);
+                howItShouldLook.Width = Math.Max(howItShouldLook.Width, 1024);
+                howItShouldLook.Height = Math.Max(howItShouldLook.Height, 768);
 
-                howItShouldLook.X = (int)MathHelper.Clamp(howItShouldLook.X, 0, Width - howItShouldLook.Width);
-                howItShouldLook.Y = (int)MathHelper.Clamp(howItShouldLook.Y, 0, Height - howItShouldLook.Height);
+                howItShouldLook.X = MathHelper.Clamp(howItShouldLook.X, 0, Width - howItShouldLook.Width);
+                howItShouldLook.Y = MathHelper.Clamp(howItShouldLook.Y, 0, Height - howItShouldLook.Height);
 
                 View.GotoArea = howItShouldLook;
 
