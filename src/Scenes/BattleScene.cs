@@ -775,40 +775,40 @@ namespace TheDefender2.Scenes
             shops[playerNumber].Hide();
             cursors[(int)owner.Index].Visible = false;
 
-            Placeable o = null;
+            Placeable placeable = null;
 
             switch (toBuild)
             {
                 case Placeables.Castle:
-                    o = new TheDefender2.Tiles.PlaceableObjects.Castle(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.Castle(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = false;
                     break;
                 case Placeables.Stair:
-                    o = new TheDefender2.Tiles.PlaceableObjects.Stair(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.Stair(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = false;
                     break;
                 case Placeables.WatchfulEye:
-                    o = new TheDefender2.Tiles.PlaceableObjects.WatchfulEye(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.WatchfulEye(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = false;
                     break;
                 case Placeables.Archer:
-                    o = new TheDefender2.Tiles.PlaceableObjects.Archer(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.Archer(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = true;
                     break;
                 case Placeables.Cannon:
-                    o = new TheDefender2.Tiles.PlaceableObjects.Cannon(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.Cannon(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = true;
                     break;
                 case Placeables.LightingWizard:
-                    o = new TheDefender2.Tiles.PlaceableObjects.Wizard(this, finishedBuildingSpot[playerNumber], owner);
+                    placeable = new TheDefender2.Tiles.PlaceableObjects.Wizard(this, finishedBuildingSpot[playerNumber], owner);
                     BuildingInfoVisible = true;
                     break;
                 default:
                     throw new NotImplementedException();
             }
-            o.Price = price;
-            o.VirtualMouse.Position = finishedBuildingSpot[playerNumber];
-            buildingViews[playerNumber].Follow = o;
+            placeable.Price = price;
+            placeable.VirtualMouse.Position = finishedBuildingSpot[playerNumber];
+            buildingViews[playerNumber].Follow = placeable;
             buildingViews[playerNumber].Visible = true;
 
             SetBuildingInstructionsVisible(owner, true);
