@@ -761,9 +761,9 @@ namespace TheDefender2.Scenes
             {
                 view.Visible = false;
             }
-            foreach (PlayerGUI guis in this.GetEntities<PlayerGUI>())
+            foreach (PlayerGUI gui in this.GetEntities<PlayerGUI>())
             {
-                guis.Visible = true;
+                gui.Visible = true;
             }
             nextWaveTimer.Start(30);
         }
