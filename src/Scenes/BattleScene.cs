@@ -6,6 +6,7 @@ using System.Linq;
 using TheDefender2.Tiles;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.GamerServices;
+using TheDefender2.GameData;
 
 namespace TheDefender2.Scenes
 {
@@ -622,7 +623,7 @@ namespace TheDefender2.Scenes
                 int extraMoney = 0;
                 if ((wave + 1) % 10 == 5)
                 {
-                    extraMoney = 500;
+                    extraMoney = Balance.INITIAL_SURVIVAL_BONUS;
                     waveText.BonusText = "Half way bonus +$" + extraMoney;
                 }
                 else if (wave != StartState * 10 || wave == 0)
