@@ -25,7 +25,7 @@ namespace TheDefender2.Scenes
             View.CenterLocation = new Vector2(Width / 2, Height / 2);
             //Background
             Background background = new Background(this, "Menu/NightSky");
-            background.Scale = new Vector2((float)Math.Max((float)Width / (float)background.Sprite.FrameWidth,
+            background.Scale = new Vector2(Math.Max((float)Width / (float)background.Sprite.FrameWidth,
                 (float)Height / (float)background.Sprite.Texture.Height));
             background.Blending = Color.Gray;
             //Player boxes
