@@ -15,7 +15,7 @@ namespace TheDefender2.Scenes
             this.nextRoomTimer = new Timer(this, this);
             this.nextRoomTimer.Start(100);
 
-            this.logo = new Tile(this, new Microsoft.Xna.Framework.Vector2(this.View.Width / 2, this.View.Height / 2));
+            this.logo = new Tile(this, new Vector2(this.View.Width / 2, this.View.Height / 2));
             this.logo.Sprite = SpriteLibrary.Get("Logo");
             this.logo.Scale = new Vector2(0f);
         }
