@@ -101,7 +101,7 @@ namespace TheDefender2.Scenes
         {
             for (int count = 0; count < 4; count++)
             {
-                if (GameEngine.Input.Get(TheDefender2.Input.Cursor, InputState.Pressed, (PlayerIndex)count) && Stage < endingFrames.Length && endingFrames[Stage].Alpha >= 0.5)
+                if (GameEngine.Input.Get(Input.Cursor, InputState.Pressed, (PlayerIndex)count) && Stage < endingFrames.Length && endingFrames[Stage].Alpha >= 0.5)
                 {
                     Stage++;
                     nextStageTimer.Start(nextStageTimer.AlarmTime);
