@@ -58,7 +58,7 @@ namespace TheDefender2.Scenes
             Button letThemComeButton = new Button(this, church.Position + new Vector2(900, 1300));
             letThemComeButton.Sprite = SpriteLibrary.Get("Menu/LetThemCome");
             letThemComeButton.Scale = new Vector2(2);
-            letThemComeButton.Clicked += new Button.BuyAreaEventHandler((Button sender, PlayerIndex clicker) =>
+            letThemComeButton.Clicked += new Button.ButtonEventHandler((Button sender, PlayerIndex clicker) =>
                 {
                     Start();
                 });
@@ -77,7 +77,7 @@ namespace TheDefender2.Scenes
             foreach (DifficultyButton difficultyButton in difficultyButtons)
             {
                 difficultyButton.DepthValue = difficultiesBackground.DepthValue - 10;
-                difficultyButton.Clicked += new Button.BuyAreaEventHandler((Button sender, PlayerIndex clicker) =>
+                difficultyButton.Clicked += new Button.ButtonEventHandler((Button sender, PlayerIndex clicker) =>
                     {
                         foreach (DifficultyButton button in difficultyButtons)
                         {
@@ -102,7 +102,7 @@ namespace TheDefender2.Scenes
                 startStateButtons[i].FrameIndex = i;
                 startStateButtons[i].Active = i == 0;
                 startStateButtons[i].DepthValue = startStateBackground.DepthValue - 10;
-                startStateButtons[i].Clicked += new Button.BuyAreaEventHandler((Button sender, PlayerIndex clicker) =>
+                startStateButtons[i].Clicked += new Button.ButtonEventHandler((Button sender, PlayerIndex clicker) =>
                     {
                         foreach (Button button in startStateButtons)
                         {
@@ -120,7 +120,7 @@ namespace TheDefender2.Scenes
                 Sprite = SpriteLibrary.Get("Menu/HowToPlay"),
                 Scale = new Vector2(2)
             };
-            howToPlayButton.Clicked += new Button.BuyAreaEventHandler((Button sender, PlayerIndex clicker) =>
+            howToPlayButton.Clicked += new Button.ButtonEventHandler((Button sender, PlayerIndex clicker) =>
                 {
                     ShowInstructions();
                     AudioPlayer.PlaySound("ButtonAction");

@@ -42,9 +42,9 @@ namespace TheDefender2.Tiles
 
         protected Color HOVER_COLOR = new Color(150, 255, 150);
 
-        public delegate void BuyAreaEventHandler(Button sender, PlayerIndex clicker);
+        public delegate void ButtonEventHandler(Button sender, PlayerIndex clicker);
 
-        public event BuyAreaEventHandler Clicked;
+        public event ButtonEventHandler Clicked;
 
         #region Constructor, Destructor
 
